@@ -1,0 +1,445 @@
+using System;
+
+namespace SolvoRix
+{
+public class ChannelB : System.Windows.Forms.Form
+{
+
+private int ParsedDay = 0;
+
+private long Position = 0L;
+private int PositionCounter = 0;
+private int RemainingFadeTimerInterval = -1;
+private EventManager ObjChannelB = new EventManager();          // Class to handle position related to mp3 in channel B
+private bool ChannelBTimerStart = false;
+private string CommandName = "";
+
+private double TempVolume = 0.0;
+private double OriginalVolume = 0.0;
+private bool DescreseFlag = false;
+		
+private System.Windows.Forms.Label label1;
+private System.Windows.Forms.Timer Timer_Parser;
+private System.Windows.Forms.Timer Timer_Duration;
+private System.Windows.Forms.Timer Timer_songvolume;
+private System.Windows.Forms.Timer TM_sng_updown;
+private System.ComponentModel.IContainer components = null;
+
+public ChannelB()
+{
+	InitializeComponent();
+}
+
+private void ChannelB_Load(object sender, System.EventArgs e)
+{
+	Global.WriteLine("Startup|Channel B is started");
+	Visible = false;				// Make hidden
+
+	ObjChannelB.Channel = 'B';
+	ObjChannelB.Frm1 = this;
+	ParsedDay = ObjChannelB.ParseEventList();
+
+	Position = 0L;
+	PositionCounter = 0;
+	
+	Timer_Parser.Start();
+	
+	if (Global.SysParam["EnableVisual"] == "1" && Global.VideoFadeInDuration >= 0 && Global.VideoFadeOutDuration >= 0)
+	    Timer_songvolume.Start();
+}
+
+private void Timer_Parser_Tick(object sender, System.EventArgs e)
+{
+	if (ChannelBTimerStart)
+		return;		// Block timer resentry
+
+    if (Global.ChannelBCommandName != "")
+    {
+        CommandName = Global.ChannelBCommandName;
+    }
+
+    if ((RemainingFadeTimerInterval > 0) && (CommandName != "pause") && (CommandName != "resume"))
+        // Reduce Timer_Parser.Interval from Timer_Duration if we are not pausing the song. 
+        // paused song remains on the paused position
+        RemainingFadeTimerInterval -= Timer_Parser.Interval;
+		
+	// Check command from other
+	if (Global.ChannelBCommandName == "pause")
+	{
+		ObjChannelB.PauseSong();
+        Timer_Duration.Stop();      // Stop fader
+    }
+	else
+	{
+		if (Global.ChannelBCommandName == "resume")
+		{
+			ObjChannelB.ResumeSong();
+            if (RemainingFadeTimerInterval > 0)
+            {
+                Timer_Duration.Interval = RemainingFadeTimerInterval;
+                Timer_Duration.Start();     // restart timer for fsder
+            }
+
+            CommandName = "";
+		}
+		else
+		{
+			if (Global.ChannelBCommandName == "next")
+			{
+                Timer_Duration.Stop();      // Stop fader
+                ObjChannelB.MoveToNextSong();
+				PositionCounter = 0;
+				RemainingFadeTimerInterval = 0;
+
+                CommandName = "";
+            }
+        }
+	}
+	Global.ChannelBCommandName = "";		// Reset command
+			
+	
+	ChannelBTimerStart = true;		// ChannelB timer_tick Start...
+	
+    if (ObjChannelB != null)
+	{
+		// Real start it from here
+		if (!ObjChannelB.IsPlaying)
+		{
+            StartPlayingSong(false);
+        }        
+		else
+		{
+            // Check position here... if not moving for 10 sec stop it..
+
+            long p = Mp3Events.GetSongPosition('B', ObjChannelB.CurrentPlayingSong, CommandName);
+
+            if (p > 0)
+            {
+                if (Position == p)
+                    PositionCounter += 1;
+                else
+                    PositionCounter = 0;
+
+                Position = p;
+
+                // PositionCounter == 10; Timer_Parser.Interval = 1000 => Position will not change for 10000 milliseconds.
+                // So the song hanges!, So FDStop it
+
+                if (PositionCounter == 10)
+                {
+                    Global.WriteLine("Channel B|" + ObjChannelB.CurrentPlayingSong + " is hang (at " + Position.ToString() + ") - Stop it.");
+                    ObjChannelB.StopPlayingAndLogIt(true);
+
+                    PositionCounter = 0;
+                }
+            }
+        }
+	}
+
+    ChannelBTimerStart = false;		// ChannelB timer_tick Finish...
+}
+
+// move next using mp3 template
+[System.Security.Permissions.SecurityPermission(System.Security.Permissions.SecurityAction.LinkDemand, Flags=System.Security.Permissions.SecurityPermissionFlag.UnmanagedCode)]
+[System.Security.Permissions.SecurityPermission(System.Security.Permissions.SecurityAction.InheritanceDemand, Flags=System.Security.Permissions.SecurityPermissionFlag.UnmanagedCode)]
+protected override void WndProc(ref System.Windows.Forms.Message m)
+{
+	if (m.Msg == 0x3B9)
+	if (m.WParam.ToInt32() == 1)
+	{
+		System.Threading.Thread.Sleep(100);
+        
+		ObjChannelB.StopPlayingAndLogIt(false);   // Just for manual click next button
+		PositionCounter = 0;
+	}
+
+	base.WndProc(ref m);
+}
+
+private void ChannelB_FormClosed(object sender, System.Windows.Forms.FormClosedEventArgs e)
+{
+	Global.WriteLine("Stop|Channel B - Form is closed");
+	ObjChannelB.Dispose();
+	ObjChannelB = null;
+}
+
+private void Timer_Duration_Tick(object sender, System.EventArgs e)
+{
+    if (ObjChannelB != null)
+    {
+        ChannelBTimerStart = true;		// ChannelB timer_tick Start...
+
+        StartPlayingSong(true);
+
+        ChannelBTimerStart = false;		// ChannelB timer_tick Finish...
+    }
+}
+
+private void SetFadeTimerDuration()
+{
+    if (ObjChannelB.FadeTimerInterval > 0)
+	{
+		Timer_Duration.Interval = ObjChannelB.FadeTimerInterval;
+        RemainingFadeTimerInterval = Timer_Duration.Interval;
+        Timer_Duration.Start();
+        Global.WriteLine("Channel B|Set Fade Timer - " + ObjChannelB.FadeTimerInterval.ToString());
+        ObjChannelB.FadeTimerInterval = 0;      // reset here only
+    }
+	else
+        Timer_Duration.Stop();
+}
+
+private void StartPlayingSong(bool FromFadeTimer)
+{
+    // Day transition
+    if ((ParsedDay != Global.GetDateTimeInDate().Day) && (ParsedDay > 0))
+    {
+        Global.WriteLine("Channel B|EventList completed for day " + ParsedDay.ToString());
+
+        ParsedDay = ObjChannelB.ParseEventList();
+
+        if (!FromFadeTimer)
+        {
+            ChannelBTimerStart = false;		// ChannelB timer_tick Finish... because we are calling it 
+            return;
+        }
+    }
+    else
+    {
+        if (Global.RestartChannelB)
+        {
+            Global.WriteLine("Channel B|New EventList Detected. Parse EventList again.");
+
+            Global.RestartChannelB = false;
+            ParsedDay = ObjChannelB.ParseEventList();
+        }
+    }
+
+    if (FromFadeTimer)
+        Global.WriteLine("Channel B|Start Fade Timer - " + ObjChannelB.CurrentPlayingSong);
+
+    if (ParsedDay > 0)   // Parse() function exists
+        ObjChannelB.ParseTodayList(FromFadeTimer);
+
+    SetFadeTimerDuration();
+}
+
+private void Timer_songvolume_Tick(object sender, EventArgs e)
+{
+    string testsong = "";
+    try
+    {
+        testsong = ObjChannelB.CurrentPlayingSong;
+        if (ObjChannelB.CurrentPlayingSong == "")
+        {
+            return;
+        }
+    }
+    catch
+    {
+    }
+    if (testsong == "")
+    {
+        return;
+    }
+
+    var arr = Global.CallVideoTimeFrame();
+
+    var fadein_test = arr[0];
+    var fadeout_test = arr[1];
+    var fadegoing = arr[2];
+
+    if (fadegoing > 0)
+    {
+        if (Global.VideoFadeInDuration == 0 || Global.VideoFadeOutDuration == 0)
+        {
+            // Mute the Volume as user given 0
+
+            if(fadeout_test <= 0)
+            {
+                Mp3Events.UnMuteVolume('B', ObjChannelB.CurrentPlayingSong);
+            }
+            else if(fadein_test <= 0)
+            {
+                Mp3Events.MuteVolume('B', ObjChannelB.CurrentPlayingSong);
+            }
+        }
+        else
+        {
+            if (fadein_test <= 0)
+            {
+                if (TM_sng_updown.Enabled == false)
+                {
+                    Global.SetOtherZoneInfo('B', "1");      // Show visual (use of flag in playview)
+
+                    DescreseFlag = true;
+                    OriginalVolume = ObjChannelB.CurrentVolume;
+                    TempVolume = 0.0;
+
+                    TM_sng_updown.Start();
+                }
+            }
+
+            if (fadeout_test <= 0)
+            {
+                DescreseFlag = false;
+            }
+        }
+    }
+    else
+    {
+        if (TM_sng_updown.Enabled == true)
+        {
+            if (OriginalVolume > 0)
+            {
+                try
+                {
+                    Mp3Events.SetVolume('B', ObjChannelB.CurrentPlayingSong, OriginalVolume);
+                }
+                catch
+                {
+                }
+            }
+
+            Global.SetOtherZoneInfo('B', "0");      // Remove visual 
+
+            TM_sng_updown.Stop();
+        }
+
+        if (Global.VideoFadeInDuration == 0 || Global.VideoFadeOutDuration == 0)
+        {
+            // Zero frame(no fade.. so clear)
+            Mp3Events.UnMuteVolume('B', ObjChannelB.CurrentPlayingSong);
+        }
+    }
+}
+
+private void TM_sng_updown_Tick(object sender, EventArgs e)
+{
+    string testsong = "";
+    try
+    {
+        testsong = ObjChannelB.CurrentPlayingSong;
+        if (ObjChannelB.CurrentPlayingSong == "")
+        {
+            return;
+        }
+    }
+    catch
+    {
+    }
+    if (testsong == "")
+    {
+        return;
+    }
+
+    if (OriginalVolume != ObjChannelB.CurrentVolume)
+        ObjChannelB.CurrentVolume = TempVolume;
+
+    if (DescreseFlag == true)
+    {
+        if (ObjChannelB.CurrentVolume > 0)
+        {
+            TempVolume = OriginalVolume / ((Global.VideoFadeInDuration + 1) * 10);
+            ObjChannelB.CurrentVolume = ObjChannelB.CurrentVolume - TempVolume;
+            TempVolume = ObjChannelB.CurrentVolume;
+
+            // Set Volume
+            Mp3Events.SetVolume('B', ObjChannelB.CurrentPlayingSong, ObjChannelB.CurrentVolume);
+        }
+    }
+    else
+    {
+        // Increase Volume
+        TempVolume = OriginalVolume / (Global.VideoFadeOutDuration * 10);
+        ObjChannelB.CurrentVolume = ObjChannelB.CurrentVolume + TempVolume;
+
+        if (ObjChannelB.CurrentVolume >= OriginalVolume)
+        {
+            ObjChannelB.CurrentVolume = OriginalVolume;
+
+            // Set Volume
+            Mp3Events.SetVolume('B', ObjChannelB.CurrentPlayingSong, OriginalVolume);
+
+            DescreseFlag = false;
+
+            Global.SetOtherZoneInfo('B', "0");      // Visual OFF
+
+            TM_sng_updown.Stop();
+        }
+        else
+        {
+            TempVolume = ObjChannelB.CurrentVolume;
+
+            // Set Volume
+            Mp3Events.SetVolume('B', ObjChannelB.CurrentPlayingSong, ObjChannelB.CurrentVolume);
+        }
+    }
+
+}
+protected override void Dispose(bool disposing)
+{
+    if (disposing && (components != null))
+    {
+        components.Dispose();
+    }
+    base.Dispose(disposing);
+}
+
+private void InitializeComponent()
+{
+    this.components = new System.ComponentModel.Container();
+    this.label1 = new System.Windows.Forms.Label();
+    this.Timer_Parser = new System.Windows.Forms.Timer(this.components);
+    this.Timer_Duration = new System.Windows.Forms.Timer(this.components);
+    this.Timer_songvolume = new System.Windows.Forms.Timer(this.components);
+    this.TM_sng_updown = new System.Windows.Forms.Timer(this.components);
+    this.SuspendLayout();
+    // 
+    // label1
+    // 
+    this.label1.AutoSize = true;
+    this.label1.Location = new System.Drawing.Point(52, 18);
+    this.label1.Name = "label1";
+    this.label1.Size = new System.Drawing.Size(56, 13);
+    this.label1.TabIndex = 1;
+    this.label1.Text = "Channel B";
+    // 
+    // Timer_Parser
+    // 
+    this.Timer_Parser.Interval = 1000;
+    this.Timer_Parser.Tick += new System.EventHandler(this.Timer_Parser_Tick);
+    // 
+    // Timer_Duration
+    // 
+    this.Timer_Duration.Interval = 250;
+    this.Timer_Duration.Tick += new System.EventHandler(this.Timer_Duration_Tick);
+    // 
+    // Timer_songvolume
+    // 
+    this.Timer_songvolume.Interval = 200;
+    this.Timer_songvolume.Tick += new System.EventHandler(this.Timer_songvolume_Tick);
+    // 
+    // TM_sng_updown
+    // 
+    this.TM_sng_updown.Tick += new System.EventHandler(this.TM_sng_updown_Tick);
+    // 
+    // ChannelB
+    // 
+    this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
+    this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+    this.ClientSize = new System.Drawing.Size(10, 10);
+    this.Controls.Add(this.label1);
+    this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.None;
+    this.Name = "ChannelB";
+    this.ShowIcon = false;
+    this.ShowInTaskbar = false;
+    this.Text = "ChannelB";
+    this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.ChannelB_FormClosed);
+    this.Load += new System.EventHandler(this.ChannelB_Load);
+    this.ResumeLayout(false);
+    this.PerformLayout();
+
+}
+}
+}

@@ -1,0 +1,30 @@
+using System;
+
+namespace SolvoRix
+{
+class DownloadAlbumArt
+{
+	public string AlbumArt = "";
+	public char Channel = 'A';
+	public string Mp3Name = "";
+
+	public void Download()
+	{
+		string destalbumart = Global.Mp3Path + AlbumArt;
+
+        // AlbumArt needs a dot: "a.jpg" gives extension ".jpg" and path "Songs_Images\a".
+        string imageurl = Global.GenerateHardURL("." + AlbumArt.Split('.')[1], "Songs_Images\\" + AlbumArt.Split('.')[0]);
+
+        string sret = DownloadManager.WebConnect(imageurl, Global.TempPath + AlbumArt, false);
+
+		if (sret.ToLower().IndexOf("success") >= 0)
+		{
+			Global.DeleteFileByCheckingExist(destalbumart);
+			Global.MoveFile(Global.TempPath + AlbumArt, destalbumart);
+		    // Refresh the zone only if the channel still plays the song this art was fetched for.
+		    if (Global.ZoneInfo["Zone" + Channel.ToString() + "Song"] == Mp3Name)
+		        Global.SetZoneInfo(Channel, null, null, null, destalbumart, null, null, null, null, null, null);
+		}
+	}
+}
+}
