@@ -127,9 +127,9 @@ namespace SolvoRix.Tests
         private readonly Process process;
         private readonly List<string> lines = new List<string>();
 
-        public RunningProgram(string exePath, string arguments, string workingFolder, IDictionary<string, string> environment = null)
+        public RunningProgram(string exePath, string arguments, string workingFolder, IDictionary<string, string> environment = null, bool viaMono = true)
         {
-            var info = new ProcessStartInfo("mono", "\"" + exePath + "\" " + arguments)
+            var info = new ProcessStartInfo(viaMono ? "mono" : exePath, viaMono ? "\"" + exePath + "\" " + arguments : arguments)
             {
                 WorkingDirectory = workingFolder,
                 UseShellExecute = false,
