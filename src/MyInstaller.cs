@@ -26,7 +26,7 @@ namespace SolvoRix
                 appPath = appPath.Replace("\\default", "");
                 FolderPermissions.SetFolderPermissions(appPath);
 
-				string folder = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData)+ "\\RenvoLor Media\\RenvoLor Media Player";
+				string folder = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData)+ "\\UMix Media\\RenvoLor Media Player";
                 //createfoldrbychecking folder
                 Global.CreateFolderByCheckingExist(folder);
 
@@ -120,7 +120,7 @@ namespace SolvoRix
             try
             {
                 StopApp();
-                string ApplicationDataFolder = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\RenvoLor Media\\RenvoLor Media Player";
+                string ApplicationDataFolder = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\UMix Media\\RenvoLor Media Player";
                 DeleteDir(ApplicationDataFolder);
             }
             catch { }
