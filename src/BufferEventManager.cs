@@ -291,9 +291,9 @@ namespace SolvoRix
                 }
                 else if (MyInfo[0].ToLower() == "waituntil")  //Used for prev Waittime for (if playfromlist events are not available)
                 {
-                    // The waituntil line has its time at field 2 and its date at field 4. It only
+                    // The waituntil line has its time at field 2 and its date at field 3. It only
                     // moves the start of the next gap forward.
-                    TempPrevTime = MyInfo[4] + " " + MyInfo[2].Trim('"');
+                    TempPrevTime = MyInfo[3] + " " + MyInfo[2].Trim('"');
                 }
             }
             Global.WriteLine_Temp("Buffering|Validated Songs=" + ValidatedSongs.Count.ToString());

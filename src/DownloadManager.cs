@@ -510,12 +510,14 @@ namespace SolvoRix
         }
         private static void SyncSystemTime()
         {
+            InstallUpdates.SynchronousSysTime();
         }
         public static bool PrepareAndUploadLogs(bool IsValidateKey)
         {
             /* Write end connection in log, set system time and */
             /* upload the logs.*/
             #region Menu Code - (18)
+            SyncSystemTime();
             StringBuilder lSB = SystemLogs.PrepareSystemLogs();
             string s = SystemLogs.UploadSystemLogs(lSB);
             if (s.ToLower() == "success")

@@ -454,9 +454,9 @@ namespace SolvoRix
                         for (int i = 0; i < SplitLine.Length; i++)
                         {
                             string LogContent = SplitLine[i];
-                            // This is a plain substring test on each stored line. A line is kept
-                            // if the text contains ".m3u" or ".mp3" anywhere.
-                            if (LogContent.IndexOf(LogFor) > -1)
+                            // A line is kept if its decrypted text contains ".m3u" or ".mp3"
+                            // anywhere; the stored line is sent as it is.
+                            if (AppCryptography.DecryptInString(UniqueKeyForLogFiles, LogContent).IndexOf(LogFor) > -1)
                                 SbLogContent.AppendLine(LogContent);
                         }
 
