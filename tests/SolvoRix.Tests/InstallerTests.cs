@@ -22,6 +22,7 @@ namespace SolvoRix.Tests
             using (var folder = new PlayerFolder())
             {
                 // The player makes its folders beside the exe and keeps its serial suffix in the registry.
+                folder.WriteEncrypted("download/" + PlayerData.Serial + ".param", PlayerData.Param("ServerURL=http://127.0.0.1:9/"));
                 using (var player = RunningProgram.Player(folder))
                     Assert.True(player.WaitFor("Startup|Main window loaded", 60), player.Output);
                 string unique = registry.Read("UniqueID");

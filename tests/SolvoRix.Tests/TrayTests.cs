@@ -35,6 +35,14 @@ namespace SolvoRix.Tests
             return true;
         }
 
+        // The connections go to a closed port of this machine.
+        private static PlayerFolder LocalPlayerFolder()
+        {
+            var folder = new PlayerFolder();
+            folder.WriteEncrypted("download/" + PlayerData.Serial + ".param", PlayerData.Param("ServerURL=http://127.0.0.1:9/"));
+            return folder;
+        }
+
         // The icon sits at the right end of trayer's panel; its menu opens to the left of the click.
         private static void TrayMenu(int itemY)
         {
@@ -47,7 +55,7 @@ namespace SolvoRix.Tests
         public void TrayMenuTogglesMainWindowAndQuitEndsTheProcess()
         {
             using (var tray = new RunningProgram("/usr/bin/trayer", "--edge top --align right --widthtype request --height 24", "/tmp", null, false))
-            using (var folder = new PlayerFolder())
+            using (var folder = LocalPlayerFolder())
             using (var player = RunningProgram.Player(folder))
             {
                 Assert.True(player.WaitFor("Startup|Main window loaded", 60), player.Output);
@@ -86,7 +94,7 @@ namespace SolvoRix.Tests
         [Fact]
         public void SecondStartLeavesFirstRunningAndShowsMessageInIt()
         {
-            using (var folder = new PlayerFolder())
+            using (var folder = LocalPlayerFolder())
             using (var first = RunningProgram.Player(folder))
             {
                 Assert.True(first.WaitFor("Startup|Main window loaded", 60), first.Output);
