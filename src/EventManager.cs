@@ -1178,6 +1178,7 @@ namespace SolvoRix
                 System.Security.Cryptography.CryptoStream aesDecryptedCryptoStream = new System.Security.Cryptography.CryptoStream(outStream, newAlg.CreateDecryptor(yourKey, yourSalt), System.Security.Cryptography.CryptoStreamMode.Write);
                 // Offset 16 skips the key prefix that was read above.
                 aesDecryptedCryptoStream.Write(EncryptFileContent, 16, EncryptFileContent.Length - 16);
+                aesDecryptedCryptoStream.FlushFinalBlock();
                 aesDecryptedCryptoStream = null;
 
                 newAlg = null;
