@@ -214,7 +214,13 @@ static int Run(char **w, int n, intptr_t hwnd, char *ret, int retLen)
         if (d->Pos > to) d->Pos = to;
         d->To = to; d->Mode = Playing; d->Start = NowMs();
         d->Notify = notify ? hwnd : 0;
-        if (!WatcherStarted) WatcherStarted = !pthread_create(&Watcher, NULL, Watch, NULL);
+        if (!WatcherStarted) {
+            /* The watcher runs in this library until the process ends: keep it mapped when Mono
+               unloads its native libraries at shutdown (else the thread faults in unmapped code). */
+            Dl_info self;
+            if (dladdr((void *)Watch, &self)) dlopen(self.dli_fname, RTLD_NOW | RTLD_NODELETE);
+            WatcherStarted = !pthread_create(&Watcher, NULL, Watch, NULL);
+        }
         return 0;
     }
     if (!strcasecmp(cmd, "pause")) {
