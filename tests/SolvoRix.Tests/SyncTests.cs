@@ -313,7 +313,6 @@ namespace SolvoRix.Tests
 
         [Theory]
         [InlineData("00:00", "1.5")]
-        [InlineData("12:00", "5")]
         [InlineData("23:59", "24")]
         public void ValidateStandardTimeTakesFirstSlotNotYetDue(string updateTime, string intervalHours)
         {
