@@ -218,11 +218,7 @@ namespace SolvoRix
                     WriteLine("GetSerialNumber|Param file serial (" + ParamFileSerialNumber + ") changed to " + Serial);
                     SystemParam.UpdateSerialNumberInParam(FirstParamFile, Serial);
                     string NewParamFile = DownloadPath + Serial + ".param";
-                    if (Path.GetFileName(FirstParamFile) != Path.GetFileName(NewParamFile))
-                    {
-                        DeleteFileByCheckingExist(NewParamFile);
-                        MoveFile(FirstParamFile, NewParamFile);
-                    }
+                    if (Path.GetFileName(FirstParamFile) != Path.GetFileName(NewParamFile)) MoveFile(FirstParamFile, NewParamFile);
                     ParamFileSerialNumber = Serial;
                 }
             }
