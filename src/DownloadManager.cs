@@ -166,7 +166,7 @@ namespace SolvoRix
                                 Global.WriteLine("MakeConnection|Start UpdateApp.exe -osupdate -ospath\"" + Application.StartupPath + "\" -sn\"" + Global.SerialNumber + "\"");
                                 Process.Start(Global.DefaultPath + "UpdateApp.exe", "-osupdate -ospath\"" + Application.StartupPath + "\" -sn\"" + Global.SerialNumber + "\"");
                                 Global.WriteLine("MakeConnection|Stop OS - Exit");
-                                Application.Exit();
+                                Application.OpenForms[0].Invoke(new MethodInvoker(Application.Exit));
                                 return;
                             }
                             else

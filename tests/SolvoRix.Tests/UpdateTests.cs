@@ -72,9 +72,12 @@ namespace SolvoRix.Tests
                 Zip(server.PathOf(Serial + ".zip"), versions.Player("1.1.0.0"));
                 ServeParam(server, folder, "ConnectionInterval=1.5");
 
+                // With a system tray on the display the exit disposes the tray icon through it.
+                using (var tray = new RunningProgram("/usr/bin/trayer", "--edge top --align right --widthtype request --height 24", "/tmp", null, false))
                 using (var player = RunningProgram.Player(folder))
                 {
                     Assert.True(player.WaitForExit(90), player.Output);
+                    Assert.Equal(0, player.ExitCode);
                     Assert.Contains("updateapp.aspx?curversion=0.0", player.Output);
                     Assert.Contains("MakeConnection|Stop OS - Exit", player.Output);
                 }
