@@ -82,7 +82,7 @@ namespace SolvoRix.Tests
         }
     }
 
-    /// <summary>Test data in the formats of ../shared/DESIGN.md ("Data a run needs").</summary>
+    /// <summary>Test data in the formats of the README ("File formats").</summary>
     public static class PlayerData
     {
         private static string serial;
