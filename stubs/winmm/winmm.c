@@ -3,7 +3,11 @@
    pause, resume, status position|length|mode, close) and waveOutSetVolume. No sound is made: the length
    comes from the mp3's MPEG Layer III frames, the position follows the wall clock while playing, and the
    end of a "notify" play posts MM_MCINOTIFY (0x3B9, wParam MCI_NOTIFY_SUCCESSFUL, lParam device id) to
-   the window through Mono's WinForms (XplatUI.PostMessage via the embedding API). Every command and its
+   the window through Mono's WinForms (XplatUI.PostMessage via the embedding API). The watcher thread that
+   posts it meets the runtime only for that call: it attaches (mono_thread_attach), posts, then detaches both
+   from the managed side (mono_thread_detach) and from the runtime's thread list (mono_thread_info_detach), so
+   that between notifications the collector, which under hybrid suspend waits for every registered thread,
+   does not wait on it, and at shutdown the runtime does not wait for it either. Every command and its
    result is appended to $SOLVORIX_STUB_LOG (default ./stubs.log) as "winmm|...". */
 #define _GNU_SOURCE
 #include <dlfcn.h>
@@ -90,13 +94,14 @@ static long Position(Device *d)
 /* Posts MM_MCINOTIFY through Mono's WinForms from this (non-Mono) thread. */
 static void PostNotify(intptr_t hwnd, intptr_t wparam, intptr_t lparam, const char *alias)
 {
-    static void *(*RootDomain)(void), *(*Attach)(void *), (*Detach)(void *), *(*ImageLoaded)(const char *),
+    static void *(*RootDomain)(void), *(*Attach)(void *), (*Detach)(void *), (*InfoDetach)(void), *(*ImageLoaded)(const char *),
                 *(*ClassFromName)(void *, const char *, const char *), *(*MethodFromName)(void *, const char *, int),
                 *(*Invoke)(void *, void *, void **, void **);
     if (!Invoke) {
         RootDomain = dlsym(RTLD_DEFAULT, "mono_get_root_domain");
         Attach = dlsym(RTLD_DEFAULT, "mono_thread_attach");
         Detach = dlsym(RTLD_DEFAULT, "mono_thread_detach");
+        InfoDetach = dlsym(RTLD_DEFAULT, "mono_thread_info_detach");
         ImageLoaded = dlsym(RTLD_DEFAULT, "mono_image_loaded");
         ClassFromName = dlsym(RTLD_DEFAULT, "mono_class_from_name");
         MethodFromName = dlsym(RTLD_DEFAULT, "mono_class_get_method_from_name");
@@ -104,7 +109,7 @@ static void PostNotify(intptr_t hwnd, intptr_t wparam, intptr_t lparam, const ch
     }
     void *image = NULL, *klass = NULL, *method = NULL, *thread = NULL, *exc = NULL;
     int msg = 0x3B9;
-    if (RootDomain && Attach && Detach && ImageLoaded && ClassFromName && MethodFromName && Invoke) {
+    if (RootDomain && Attach && Detach && InfoDetach && ImageLoaded && ClassFromName && MethodFromName && Invoke) {
         thread = Attach(RootDomain());
         if ((image = ImageLoaded("System.Windows.Forms")) && (klass = ClassFromName(image, "System.Windows.Forms", "XplatUI"))
             && (method = MethodFromName(klass, "PostMessage", 4))) {
@@ -112,6 +117,7 @@ static void PostNotify(intptr_t hwnd, intptr_t wparam, intptr_t lparam, const ch
             Invoke(method, NULL, args, &exc);
         }
         Detach(thread);
+        InfoDetach();
     }
     Log("notify %s hwnd=0x%lx MM_MCINOTIFY wParam=%ld lParam=%ld %s", alias, (long)hwnd, (long)wparam, (long)lparam,
         !method ? "(not posted: no Mono WinForms)" : exc ? "(PostMessage threw)" : "posted");

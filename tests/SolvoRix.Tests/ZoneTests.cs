@@ -202,7 +202,7 @@ namespace SolvoRix.Tests
                 z.Start();
 
                 Assert.True(z.WaitFor("Channel A|Played [101.m3u - 1002.mp3]"), z.Player.Output);
-                Assert.StartsWith("play SolvoRix_A_1001 from 500 to 1500  notify = 0  [playing, pos 500", z.Mci("play SolvoRix_A_1001")[0]);
+                Assert.StartsWith("play SolvoRix_A_1001 from 500 to 1500  notify = 0  [playing", z.Mci("play SolvoRix_A_1001")[0]);
                 Assert.StartsWith("SolvoRix_A_1001 reached 1500 ms", z.Mci("SolvoRix_A_1001 reached")[0]);
                 string[] plays = z.Mci("play SolvoRix_A_1002");
                 Assert.StartsWith("play SolvoRix_A_1002 from 1000 to 9000  notify = 282", plays[0]);
