@@ -218,8 +218,8 @@ namespace SolvoRix
                     iSDHCPRunning = true;
             }
 
-            objMC = null;
-            objMOC = null;
+            objMC.Dispose(); objMC = null;
+            objMOC.Dispose(); objMOC = null;
 
             return iSDHCPRunning;
         }
@@ -243,8 +243,8 @@ namespace SolvoRix
 
                 }
             }
-            objMC = null;
-            objMOC = null;
+            objMC.Dispose(); objMC = null;
+            objMOC.Dispose(); objMOC = null;
 
             System.Threading.Thread.Sleep(1000);
         }
@@ -281,7 +281,7 @@ namespace SolvoRix
                         //Set DNS.
                         ManagementBaseObject newDNS = null;
                         newDNS = objMO.GetMethodParameters("SetDNSServerSearchOrder");
-                        newDNS["DNSServerSearchOrder"] = new string[] { Global.SysParam["DNSIP"].ToString(), Global.SysParam["SecondaryDNSIP"].ToString() };
+                        newDNS["DNSServerSearchOrder"] = String.IsNullOrEmpty(Global.SysParam["SecondaryDNSIP"]) ? new string[] { Global.SysParam["DNSIP"].ToString() } : new string[] { Global.SysParam["DNSIP"].ToString(), Global.SysParam["SecondaryDNSIP"].ToString() };
                         objMO.InvokeMethod("SetDNSServerSearchOrder", newDNS, null);
                         newDNS = null;
 
@@ -293,8 +293,8 @@ namespace SolvoRix
 
                     }
                 }
-                objMOC = null;
-                objMC = null;
+                objMOC.Dispose(); objMOC = null;
+                objMC.Dispose(); objMC = null;
             }
 
 
@@ -376,8 +376,8 @@ namespace SolvoRix
                 Global.SysParam["ProxyPort"] = "";
             }
 
-            objMOC = null;
-            objMC = null;
+            objMOC.Dispose(); objMOC = null;
+            objMC.Dispose(); objMC = null;
 
         }
 

@@ -266,6 +266,8 @@ namespace SolvoRix.Tests
             {
                 // At start-up InstallUpdates.ConnectionInfo applies the saved static settings.
                 Assert.Contains(tab.Wmi, l => l.Contains("|EnableStatic|") && l.EndsWith("|IPAddress=192.0.2.50|SubnetMask=255.255.255.0"));
+                // With no secondary DNS address only the primary one is set (no empty entry).
+                Assert.Contains(tab.Wmi, l => l.EndsWith("|DNSServerSearchOrder=192.0.2.53"));
 
                 tab.LogIn();
                 Assert.Equal("Static IP", tab.Find<ComboBox>("CMB_NetworkType").Text);
