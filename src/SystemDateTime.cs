@@ -24,13 +24,13 @@ namespace SolvoRix
 
 
         [DllImport("advapi32.dll", CharSet = CharSet.Auto)]
-        public static extern bool OpenProcessToken(Int32 ProcessHandle, Int32 DesiredAccess, ref Int32 TokenHandle);
+        public static extern bool OpenProcessToken(IntPtr ProcessHandle, Int32 DesiredAccess, ref IntPtr TokenHandle);
         [DllImport("kernel32.dll", CharSet = CharSet.Auto)]
-        public static extern int GetCurrentProcess();
+        public static extern IntPtr GetCurrentProcess();
         [DllImport("advapi32.dll", CharSet = CharSet.Auto)]
         public static extern bool LookupPrivilegeValue(string lpSystemName, string lpName, [MarshalAs(UnmanagedType.Struct)] ref LUID lpLuid);
         [DllImport("advapi32.dll", CharSet = CharSet.Auto)]
-        public static extern bool AdjustTokenPrivileges(Int32 TokenHandle, Int32 DisableAllPrivileges, [MarshalAs(UnmanagedType.Struct)] ref TOKEN_PRIVILEGES NewState, Int32 BufferLength, [MarshalAs(UnmanagedType.Struct)] ref TOKEN_PRIVILEGES PreviousState, ref Int32 ReturnLength);
+        public static extern bool AdjustTokenPrivileges(IntPtr TokenHandle, Int32 DisableAllPrivileges, [MarshalAs(UnmanagedType.Struct)] ref TOKEN_PRIVILEGES NewState, Int32 BufferLength, [MarshalAs(UnmanagedType.Struct)] ref TOKEN_PRIVILEGES PreviousState, ref Int32 ReturnLength);
 
         private const Int32 ANYSIZE_ARRAY = 1;
         public struct LUID
