@@ -225,9 +225,9 @@ namespace SolvoRix
             {
                 string TimeStamp = "";
 
+                System.Net.WebClient client = new System.Net.WebClient();
                 try
                 {
-                    System.Net.WebClient client = new System.Net.WebClient();
 
                     if (Global.SysParam["ProxyIP"] != null && Global.SysParam["ProxyIP"] != "")
                     {
@@ -247,11 +247,11 @@ namespace SolvoRix
                     TimeStamp = System.Text.Encoding.ASCII.GetString(bbyte);
                     bresponse = null;
                     bbyte = null;
-                    client = null;
                 }
                 catch 
                 {
                 }
+                finally { client.Dispose(); }
                 if (TimeStamp != "")
                 {
                     TimeStamp = MakeDateString(TimeStamp);
@@ -268,7 +268,7 @@ namespace SolvoRix
                     MyTime.wSecond = (short)currentTime.Second;
                     MyTime.wMilliseconds = (short)currentTime.Millisecond;
                     int x = SystemDateTime.SetLocalTime(ref MyTime);
-                    if (oldTime.Subtract(currentTime).TotalMinutes == 0)
+                    if (Math.Abs(oldTime.Subtract(currentTime).TotalMinutes) < 1)
                     {
                         SystemLogs.WriteUpdateRoutine_LogFile("Synchronous system time but no update found");
                     }
@@ -309,9 +309,10 @@ namespace SolvoRix
             bool UpdateApplication = false;
 
             string fldrpath;
+            ZipStorer zip = null;
             try
             {
-                ZipStorer zip = ZipStorer.Open(SaveFilePath, FileAccess.Read);
+                zip = ZipStorer.Open(SaveFilePath, FileAccess.Read);
 
                 List<ZipStorer.ZipFileEntry> dir = zip.ReadCentralDir();
                 String Path;
@@ -325,6 +326,7 @@ namespace SolvoRix
             }
             catch (Exception er)
             {
+                if (zip != null) zip.Close();
                 Global.WriteLine("InstallUpdates|UpdateApp.zip was not extracted. " + er.Message);
                 Global.DeleteFileByCheckingExist(SaveFilePath);
                 return UpdateApplication;
@@ -363,9 +365,10 @@ namespace SolvoRix
             bool UpdateApplication = false;
 
             string fldrpath;
+            ZipStorer zip = null;
             try
             {
-                ZipStorer zip = ZipStorer.Open(SaveFilePath, FileAccess.Read);
+                zip = ZipStorer.Open(SaveFilePath, FileAccess.Read);
             
                 List<ZipStorer.ZipFileEntry> dir = zip.ReadCentralDir();
                 String Path;
@@ -379,6 +382,7 @@ namespace SolvoRix
             }
             catch (Exception er)
             {
+                if (zip != null) zip.Close();
                 try
                 {
                     FileInfo fi = new FileInfo(SaveFilePath);
@@ -405,9 +409,8 @@ namespace SolvoRix
                 string version = Global.AppVersion;
                 
                 bool IsNewVersion = IsUpdatedVersion(SaveFilePath, out version);
-                if (IsNewVersion)
+                if (IsNewVersion && Global.MoveFile(SaveFilePath, Global.DownloadPath + "SolvoRix.exe"))
                 {
-                    Global.MoveFile(SaveFilePath, Global.DownloadPath + "SolvoRix.exe");
                     SB.AppendLine(SystemLogs.UpdateRoutine_LogString("SUCCESS:'SolvoRix' New Version"));
                     Global.WriteLine("InstallUpdates|SolvoRix.exe New Version");
 
