@@ -19,8 +19,9 @@ namespace SolvoRix
             {
                 try
                 {
-                    SetFolderPermissions(AppPath, "Everyone");
-                    if (CompathPath != "") SetFolderPermissions(CompathPath, "Everyone");
+                    string UsersGroup = new System.Security.Principal.SecurityIdentifier(System.Security.Principal.WellKnownSidType.BuiltinUsersSid, null).Translate(typeof(System.Security.Principal.NTAccount)).Value;
+                    SetFolderPermissions(AppPath, UsersGroup);
+                    if (CompathPath != "") SetFolderPermissions(CompathPath, UsersGroup);
                 }
                 catch { }
             }
@@ -56,9 +57,9 @@ namespace SolvoRix
 
             // Add the FileSystemAccessRule to the security settings.
             dSecurity.AddAccessRule(new FileSystemAccessRule(Account,Rights,ControlType));
-            // Set the new access settings.
-            dSecurity.SetAccessRule(new FileSystemAccessRule(Account, Rights,
-                System.Security.AccessControl.InheritanceFlags.ObjectInherit,
+            // Add the rule its files and subfolders inherit, then set the new access settings.
+            dSecurity.AddAccessRule(new FileSystemAccessRule(Account, Rights,
+                System.Security.AccessControl.InheritanceFlags.ContainerInherit | System.Security.AccessControl.InheritanceFlags.ObjectInherit,
                 System.Security.AccessControl.PropagationFlags.InheritOnly, ControlType));
 
             dInfo.SetAccessControl(dSecurity);
@@ -66,6 +67,7 @@ namespace SolvoRix
 
         public static string GetCompitibilityPath(string AppPath)
         {
+            if (AppPath.IndexOf(':') < 0) return "";
             string drv = AppPath.Substring(0, AppPath.IndexOf(':'));
             string UserDir = drv + ":\\Users";
             if (Directory.Exists(UserDir))
