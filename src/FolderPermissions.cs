@@ -29,7 +29,7 @@ namespace SolvoRix
 
         private static void SetFolderPermissions(string AppPath, string UserName)
         {
-            if (!File.Exists(AppPath + "\\SolvoRix.exe")) FullFolderPermissions(AppPath, UserName); // the program's own folder gets no grant, only its data folders
+            FullFolderPermissions(AppPath, UserName);
             FullFolderPermissions(AppPath + "\\default", UserName);
             FullFolderPermissions(AppPath + "\\download", UserName);
             FullFolderPermissions(AppPath + "\\logs", UserName);

@@ -21,7 +21,7 @@ namespace SolvoRix
             {
                 System.IO.Directory.SetCurrentDirectory(System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location));
 
-                //Set the permission for the data folders beside the executable (users get no write on the program folder itself)
+                //Set the permission for the executable path, it might not have for the stream update update
                 string appPath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
                 appPath = appPath.Replace("\\default", "");
                 FolderPermissions.SetFolderPermissions(appPath);
