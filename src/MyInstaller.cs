@@ -35,7 +35,7 @@ namespace SolvoRix
 
                 string _sourceDir = appPath;
                 System.Security.Principal.SecurityIdentifier BUILTIN_USERS_SID = new System.Security.Principal.SecurityIdentifier(System.Security.Principal.WellKnownSidType.BuiltinUsersSid, null);
-                System.Security.AccessControl.FileSystemAccessRule oFSAccessRuleForLANSARA = new System.Security.AccessControl.FileSystemAccessRule(BUILTIN_USERS_SID, System.Security.AccessControl.FileSystemRights.ReadAndExecute, System.Security.AccessControl.AccessControlType.Allow);
+                System.Security.AccessControl.FileSystemAccessRule oFSAccessRuleForLANSARA = new System.Security.AccessControl.FileSystemAccessRule(BUILTIN_USERS_SID, System.Security.AccessControl.FileSystemRights.Write, System.Security.AccessControl.AccessControlType.Allow);
 
                 if (!String.IsNullOrEmpty(_sourceDir) && System.IO.Directory.Exists(_sourceDir))
                 {
