@@ -339,11 +339,12 @@ namespace SolvoRix
             }
             else
             {
-                // Blank content is deleted and replaced by the default file. The value is not
-                // written to the file on this path.
+                // Blank content is deleted and replaced by the default file, then the value is
+                // written into the new file.
                 Global.WriteLine("SaveSystemData|Data File Exist but content is blank so delete and recreate");
                 Global.DeleteFileByCheckingExist(SystemDataFilePath);
                 CreateDataFile();
+                if (Global.ReadAllText(SystemDataFilePath) != "") SaveSystemData(DataName, Value);
             }
 
             // SysData is updated even when the file write was skipped or failed.
@@ -523,8 +524,10 @@ namespace SolvoRix
                     // value makes decimal.Parse throw.
                     if (Global.SysParam["AdvSyncInterval"] != null) Interval = decimal.Parse(Global.SysParam["AdvSyncInterval"]);
                     // The interval is given in hours and may be fractional. For example, 1.5
-                    // becomes 90 minutes. Any fraction of a minute is truncated by the int cast.
+                    // becomes 90 minutes. Any fraction of a minute is truncated by the int cast;
+                    // an interval under a minute means 24 hours.
                     int IntervalInMin = (int)(Interval * 60);
+                    if (IntervalInMin <= 0) IntervalInMin = 24 * 60;
 
                     string AdvDownPeriod = Global.SysParam["AdvMaxDownloadTime"];
                     // The value is a number, a space, then a unit. Everything up to the last space
@@ -540,7 +543,7 @@ namespace SolvoRix
 
                     // The loop steps UpdateTime forward one interval at a time. It stops when now
                     // falls inside [UpdateTime, UpdateTime + window), or when UpdateTime has
-                    // passed now. An interval of 0 minutes never advances UpdateTime.
+                    // passed now.
                     while (true)
                     {
                         TimeSpan ObjDateDiff2 = Global.GetDateTimeInDate() - UpdateTime;
@@ -605,7 +608,7 @@ namespace SolvoRix
 
         /// <summary>
         /// Sets the next daily and interval standard start times from UpdateTime and
-        /// ConnectionInterval. A missing interval means 24 hours.
+        /// ConnectionInterval. A missing interval, or one under a minute, means 24 hours.
         /// </summary>
         public static void ValidateStandardTime()
         {
@@ -613,6 +616,7 @@ namespace SolvoRix
             decimal Interval = 24;
             if (Global.SysParam["ConnectionInterval"] != null) Interval = decimal.Parse(Global.SysParam["ConnectionInterval"]);
             int IntervalInMin = (int)(Interval * 60);
+            if (IntervalInMin <= 0) IntervalInMin = 24 * 60;
 
             DateTime UpdateTime = Global.DateTimeParse(Global.GetDate() + " " + Global.SysParam["UpdateTime"], "MM-dd-yyyy HH:mm");
             
@@ -627,8 +631,7 @@ namespace SolvoRix
             else if (ObjDateDiff.TotalSeconds > 0)
             {
                 // The loop has no body. It adds one interval to UpdateTime until UpdateTime is at
-                // or after now, which leaves the first interval slot still due. An interval of 0
-                // minutes would never advance UpdateTime.
+                // or after now, which leaves the first interval slot still due.
                 for (TimeSpan ObjDateDiff2 = Global.GetDateTimeInDate() - UpdateTime; ObjDateDiff2.TotalSeconds > 0; UpdateTime = UpdateTime.AddMinutes(IntervalInMin), ObjDateDiff2 = Global.GetDateTimeInDate() - UpdateTime);
                 Global.AutoConnectionStartTime = Global.DateTimeParse(Global.AddInDate(1) + " " + Global.SysParam["UpdateTime"], "MM-dd-yyyy HH:mm");
                 Global.IntervalConnectionStartTime = UpdateTime;
@@ -711,9 +714,9 @@ namespace SolvoRix
                 int nDownloadTimeLimit = int.Parse(DownloadTimeLimit);     // In Min
 
                 int nIntervalHour = 24;
-                // Unlike the standard version, there is no default here. A missing AdvSyncInterval
-                // makes decimal.Parse throw.
-                decimal Interval = decimal.Parse(Global.SysParam["AdvSyncInterval"]);  // In Hour
+                // A missing AdvSyncInterval means 24 hours, as in the other methods.
+                decimal Interval = 24;
+                if (Global.SysParam["AdvSyncInterval"] != null) Interval = decimal.Parse(Global.SysParam["AdvSyncInterval"]);  // In Hour
                 nIntervalHour = (int)(Interval * 60);                                  // In Min
 
 
@@ -848,17 +851,17 @@ namespace SolvoRix
         private static void SetBufferLimit()
         {
             int StreamingSize = 100;
-            // A missing or non-numeric StreamingSize makes TryParse set the value to 0, not the
-            // initial 100.
-            int.TryParse(Global.SysParam["StreamingSize"], out StreamingSize);
+            // A missing or non-numeric StreamingSize keeps the default 100.
+            if (!int.TryParse(Global.SysParam["StreamingSize"], out StreamingSize)) StreamingSize = 100;
 
             if (Global.SysParam["ApplyAdvUpdateControl"] == "1")
             {
                 // The advertisement streaming size replaces the standard one only when
-                // advertisement control is "1" and the value is non-empty and not "0".
-                if (Global.SysParam["AdvStreamingSize"] != "" && Global.SysParam["AdvStreamingSize"] != "0")
+                // advertisement control is "1" and the value is a number other than "0".
+                int AdvStreamingSize;
+                if (int.TryParse(Global.SysParam["AdvStreamingSize"], out AdvStreamingSize) && Global.SysParam["AdvStreamingSize"] != "0")
                 {
-                    int.TryParse(Global.SysParam["AdvStreamingSize"], out StreamingSize);
+                    StreamingSize = AdvStreamingSize;
                     Global.WriteLine("Buffering|Adv Streaming Size: " + StreamingSize.ToString());
                 }
             }
