@@ -240,7 +240,8 @@ namespace SolvoRix
             }
             if (CurrentDownloadThreadname == "AdvUpdatetime")
             {
-                decimal CI = decimal.Parse(Global.SysParam["AdvSyncInterval"]);
+                decimal CI = 24;
+                if (Global.SysParam["AdvSyncInterval"] != null) CI = decimal.Parse(Global.SysParam["AdvSyncInterval"]);
                 ConnectionInterval = (int)(CI * 60);
             }
             if (CD == ConnectionInterval) CD = CD - 1;
@@ -592,7 +593,7 @@ namespace SolvoRix
             if ((Global.SysParam["ProxyIP"] != null) && (Global.SysParam["ProxyIP"] != ""))
             {
                 int Proxyport = 3128;
-                if (Global.SysParam["ProxyPort"] != "" && Global.SysParam["ProxyPort"] != "0")
+                if (!string.IsNullOrEmpty(Global.SysParam["ProxyPort"]) && Global.SysParam["ProxyPort"] != "0")
                     Proxyport = int.Parse(Global.SysParam["ProxyPort"]);
 
                 WebProxy myproxy = new WebProxy(Global.SysParam["ProxyIP"], Proxyport);
@@ -612,11 +613,12 @@ namespace SolvoRix
             }
 
             /* get response*/
+            Stream r = null;
             try
             {
                 string UpdateCheck = "";
                 WebResponse wr = w.GetResponse();
-                Stream r = wr.GetResponseStream();
+                r = wr.GetResponseStream();
 
                 if (CheckNewerVersion && wr.Headers["Last-Modified"] != null && SaveFilePath != "")
                 {
@@ -692,6 +694,7 @@ namespace SolvoRix
             }
             catch (Exception lError)
             {
+                if (r != null) r.Close();
                 if (rtnString.IndexOf("(404) Not Found") > -1)
                     rtnString = "ERROR: " + URL + " Not present on server";
                 else if (lError.Message.IndexOf("(404) Not Found") > -1)
@@ -710,7 +713,10 @@ namespace SolvoRix
             WebResponse wr;
             if ((Global.SysParam["ProxyIP"] != null) && (Global.SysParam["ProxyIP"] != ""))
             {
-                WebProxy myproxy = new WebProxy(Global.SysParam["ProxyIP"], int.Parse(Global.SysParam["ProxyPort"]));
+                int Proxyport = 3128;
+                if (!string.IsNullOrEmpty(Global.SysParam["ProxyPort"]) && Global.SysParam["ProxyPort"] != "0")
+                    Proxyport = int.Parse(Global.SysParam["ProxyPort"]);
+                WebProxy myproxy = new WebProxy(Global.SysParam["ProxyIP"], Proxyport);
                 if ((Global.SysParam["ProxyUserName"] != null) && (Global.SysParam["ProxyUserName"] != "") &&
                     (Global.SysParam["ProxyPassword"] != null) && (Global.SysParam["ProxyPassword"] != ""))
                     myproxy.Credentials = new NetworkCredential(Global.SysParam["ProxyUserName"], Global.SysParam["ProxyPassword"]);
@@ -754,7 +760,7 @@ namespace SolvoRix
                 if ((Global.SysParam["ProxyIP"] != null) && (Global.SysParam["ProxyIP"] != ""))
                 {
                     int Proxyport = 3128;
-                    if (Global.SysParam["ProxyPort"] != "" && Global.SysParam["ProxyPort"] != "0")
+                    if (!string.IsNullOrEmpty(Global.SysParam["ProxyPort"]) && Global.SysParam["ProxyPort"] != "0")
                         Proxyport = int.Parse(Global.SysParam["ProxyPort"]);
 
                     WebProxy myproxy = new WebProxy(Global.SysParam["ProxyIP"], Proxyport);
@@ -804,9 +810,10 @@ namespace SolvoRix
             }
 
             /* write to file*/
+            FileStream writeStream = null;
             try
             {
-                FileStream writeStream = new FileStream(FilePath, FileMode.OpenOrCreate, System.IO.FileAccess.ReadWrite, System.IO.FileShare.None, 4096, System.IO.FileOptions.WriteThrough);
+                writeStream = new FileStream(FilePath, FileMode.Create, System.IO.FileAccess.ReadWrite, System.IO.FileShare.None, 4096, System.IO.FileOptions.WriteThrough);
                 int Length = 256;
                 Byte[] buffer = new Byte[Length];
                 int bytesRead = readStream.Read(buffer, 0, Length);
@@ -839,6 +846,10 @@ namespace SolvoRix
                 if (lError.Message.ToLower().IndexOf("thread was being aborted") < 0)
                     Global.WriteLine("MakeConnection|Error on write downloaded data In file (" + FilePath + "): " + lError.Message + " - " + lError.InnerException);
                 return "ERROR: " + lError.Message;
+            }
+            finally
+            {
+                if (writeStream != null) writeStream.Close();
             }
 
             /* return success*/
