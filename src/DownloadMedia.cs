@@ -28,6 +28,7 @@ namespace SolvoRix
             Global.PlayListUpdated = false;
 
             NeedM3UDownloaded = 0;
+            TotalM3UDownloaded = 0;
 
             PrepareGetList();
 
@@ -130,9 +131,9 @@ namespace SolvoRix
                 {
                     DateTime test = Global.DateTimeParse("01/01/1900 00:00:00","MM/dd/yyyy HH:mm:ss");
                     string sForCompare = sArr[startArr].Trim('"') + " 00:00:00";
-                    test = Global.DateTimeParse(sForCompare);
+                    test = Global.DateTimeParse(sForCompare, "MM-dd-yyyy HH:mm:ss");
 
-                    if (test.ToString().IndexOf("1/1/0001 ") < 0) Valid = true;
+                    if (test != DateTime.MinValue) Valid = true;
                 }
             } else {
                 if (CommandLine.StartsWith("Msg_") && CommandLine.IndexOf(".") > 0) Valid = true;
@@ -306,6 +307,7 @@ namespace SolvoRix
 
                 if(!Global.IsAdvConnectionStart && Global.SysParam["ApplyAdvUpdateControl"] == "1")
                 {
+                    CurrentDownloadingSong = "";
                     return true;
                 }
 
@@ -362,8 +364,7 @@ namespace SolvoRix
                 string tempPath = Global.TempPath + FileName;
                 Global.DeleteFileByCheckingExist(tempPath);
 
-                string[] fna = FileName.Split('.');
-                string url = Global.GenerateHardURL(".jpg", "Songs_Images\\" + fna[0]); 
+                string url = Global.GenerateHardURL(".jpg", "Songs_Images\\" + FileName.Substring(0, FileName.LastIndexOf('.'))); 
                 string response = DownloadManager.WebConnect(url, tempPath,false);
                 if (response.ToLower().IndexOf("success") >= 0)
                 {
