@@ -148,10 +148,10 @@ namespace SolvoRix
             byte[] arrBytesEncrypt = EncryptInByteArr(strPassword, FileContent, true);
             try
             {
-                FileStream fileStream = new FileStream(FilePath, FileMode.Create, FileAccess.Write);
-                fileStream.Write(arrBytesEncrypt, 0, arrBytesEncrypt.Length);
-                fileStream.Close();
-                fileStream.Dispose();
+                using (FileStream fileStream = new FileStream(FilePath, FileMode.Create, FileAccess.Write))
+                {
+                    fileStream.Write(arrBytesEncrypt, 0, arrBytesEncrypt.Length);
+                }
             }
             catch (Exception ex)
             {

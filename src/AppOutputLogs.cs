@@ -47,7 +47,7 @@ namespace SolvoRix
             StringBuilder stb = new StringBuilder();
             stb.AppendLine(LogFileHeader());
             AppendOldAppOutputLogs();
-            var strLogTemp = File.ReadAllText(Global.LogPath + "AppOutput_temp.log");
+            var strLogTemp = File.Exists(Global.LogPath + "AppOutput_temp.log") ? File.ReadAllText(Global.LogPath + "AppOutput_temp.log") : "";
             if (strLogTemp != "")
             {
                 strLogTemp = strLogTemp.TrimEnd(Environment.NewLine.ToCharArray());
@@ -68,7 +68,7 @@ namespace SolvoRix
             if (Global.SysParam["ProxyIP"] != null && Global.SysParam["ProxyIP"] != "")
             {
                 int intProxyPort = 3128;
-                if (Global.SysParam["ProxyPort"] != "" && Global.SysParam["ProxyPort"] != "0")
+                if (!string.IsNullOrEmpty(Global.SysParam["ProxyPort"]) && Global.SysParam["ProxyPort"] != "0")
                     intProxyPort = int.Parse(Global.SysParam["ProxyPort"]);
                 WebProxy wp = new WebProxy(Global.SysParam["ProxyIP"], intProxyPort);
                 if (Global.SysParam["ProxyUserName"] != null && Global.SysParam["ProxyUserName"] != "" && Global.SysParam["ProxyPassword"] != null && Global.SysParam["ProxyPassword"] != "")

@@ -12,8 +12,8 @@ class DownloadAlbumArt
 	{
 		string destalbumart = Global.Mp3Path + AlbumArt;
 
-        // AlbumArt needs a dot: "a.jpg" gives extension ".jpg" and path "Songs_Images\a".
-        string imageurl = Global.GenerateHardURL("." + AlbumArt.Split('.')[1], "Songs_Images\\" + AlbumArt.Split('.')[0]);
+        // AlbumArt needs a dot: "a.b.jpg" gives extension ".jpg" and path "Songs_Images\a.b".
+        string imageurl = Global.GenerateHardURL(AlbumArt.Substring(AlbumArt.LastIndexOf('.')), "Songs_Images\\" + AlbumArt.Substring(0, AlbumArt.LastIndexOf('.')));
 
         string sret = DownloadManager.WebConnect(imageurl, Global.TempPath + AlbumArt, false);
 

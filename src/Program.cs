@@ -337,7 +337,7 @@ namespace SolvoRix
             if (Global.SysParam["ProxyIP"] != null && Global.SysParam["ProxyIP"] != "")
             {
                 int ProxyPort = 3128;
-                if (Global.SysParam["ProxyPort"] != "" && Global.SysParam["ProxyPort"] != "0")
+                if (!string.IsNullOrEmpty(Global.SysParam["ProxyPort"]) && Global.SysParam["ProxyPort"] != "0")
                     ProxyPort = int.Parse(Global.SysParam["ProxyPort"]);
                 var proxy = new System.Net.WebProxy(Global.SysParam["ProxyIP"], ProxyPort);
                 // Credentials are attached only when both the user name and the password are
