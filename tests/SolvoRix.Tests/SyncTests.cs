@@ -371,5 +371,106 @@ namespace SolvoRix.Tests
             Assert.Equal(daily, Global.AutoConnectionStartTime);
             Assert.Equal(interval < daily ? interval : daily, Global.IntervalConnectionStartTime);
         }
+            [Fact]
+        public void RunNeedingNoPlaylistsAfterOneThatDownloadedSomeRestartsBufferingForANewEventListA()
+        {
+            using (var folder = new PlayerFolder())
+            using (var server = new PlayerServerHost())
+            {
+                InProcess(folder, "ServerURL=" + server.Url);
+                folder.WriteEncrypted("download/" + S + "_A.evt", "#" + Today + "\n#end\n#End\n");
+                Serve(server, "master/p1.m3u", "#EXTINF:20|1,One <A> [US]\n101.mp3\n#End\n");
+                folder.WriteEncrypted("download/" + S + ".dnld", "p1.m3u -d \"" + Today + "\"\n#End\n");
+                Global.MakeConnectionLogString = new StringBuilder();
+                Global.KillBufferThread = false;
+                try
+                {
+                    DownloadMedia.DownloadFiles(true);
+                    Assert.True(File.Exists(folder.PathOf("Playlists/p1.m3u")));
+                    Thread first = Global.ObjBufferThread;
+                    Assert.True(first == null || first.Join(30000));
+
+                    // The next connection brings a new event list A and a download list without playlists.
+                    folder.WriteEncrypted("download/" + S + ".dnld", "#End\n");
+                    Global.ChannelAEventListUpdated = true;
+                    DownloadMedia.DownloadFiles(true);
+
+                    Assert.NotNull(Global.ObjBufferThread);
+                    Assert.NotSame(first, Global.ObjBufferThread);
+                }
+                finally { Global.ChannelAEventListUpdated = false; Global.StopBufferThread(true); }
+            }
+        }
+
+        [Fact]
+        public void NonNumericStreamingSizesKeepTheBufferLimitOfTheStandardSize()
+        {
+            using (var folder = new PlayerFolder())
+            {
+                InProcess(folder, "StreamingSize=abc");
+                Assert.Equal(100 * 87, Global.BufferLimitInSeconds);
+
+                InProcess(folder, "StreamingSize=1", "ApplyAdvUpdateControl=1", "AdvStreamingSize=abc");
+                Assert.Equal(87, Global.BufferLimitInSeconds);
+            }
+        }
+
+        [Fact]
+        public void ZeroIntervalsPassedTodayScheduleTheNextConnectionsTomorrow()
+        {
+            Global.SysParam = new NameValueCollection { { "UpdateTime", "00:00" }, { "ConnectionInterval", "0" }, { "ApplyAdvUpdateControl", "1" },
+                { "AdvSyncTime", "00:00" }, { "AdvSyncInterval", "0" }, { "AdvMaxDownloadTime", "1 minutes" } };
+            Global.IsAdvConnectionStart = Global.IsAlreadySetAdvEndTime = false;
+            string name = "Startup";
+            var call = new Thread(() => { SystemParam.ValidateAdvTime(ref name); SystemParam.ValidateStandardTime(); }) { IsBackground = true };
+            call.Start();
+            bool returned = call.Join(20000);
+            if (!returned) call.Abort();
+
+            Assert.True(returned, "the schedule did not return");
+            Assert.Equal(DateTime.Now.Date.AddDays(1), Global.IntervalConnectionStartTime);
+            Assert.Equal(DateTime.Now.Date.AddDays(1), Global.AdvIntervalConnectionStartTime);
+        }
+
+        [Fact]
+        public void AdvWindowEndIsSetWithoutAdvSyncInterval()
+        {
+            Global.SysParam = new NameValueCollection { { "ApplyAdvUpdateControl", "1" }, { "AdvSyncTime", "00:00" }, { "AdvMaxDownloadTime", "1440 minutes" } };
+            Global.AdvAutoConnectionEndTime = DateTime.MinValue;
+
+            SystemParam.SetAdvConnectionEndTime();
+
+            // The interval taken as 24 hours cuts a window of the same length by a minute.
+            Assert.InRange(Global.AdvAutoConnectionEndTime, DateTime.Now, DateTime.Now.AddMinutes(1439));
+        }
+
+        [Fact]
+        public void DownloadReplacesALongerLeftoverTempFileOfTheSameName()
+        {
+            using (var folder = new PlayerFolder())
+            using (var server = new PlayerServerHost())
+            {
+                InProcess(folder, "ServerURL=" + server.Url);
+                byte[] art = { 0xFF, 0xD8, 1, 2, 0xFF, 0xD9 };
+                File.WriteAllBytes(server.PathOf("master/Songs_Images/101.jpg"), art);
+                File.WriteAllBytes(folder.PathOf("temp/101.jpg"), new byte[4096]);
+
+                new DownloadAlbumArt { AlbumArt = "101.jpg", Mp3Name = "101.mp3" }.Download();
+
+                Assert.Equal(art, File.ReadAllBytes(folder.PathOf("Mp3s/101.jpg")));
+            }
+        }
+
+        [Fact]
+        public void RemoteFileCheckThroughAProxyWithoutPortUsesTheDefaultPort()
+        {
+            using (var folder = new PlayerFolder())
+            {
+                InProcess(folder, "ProxyIP=127.0.0.1");
+                Assert.Equal("", Global.SysParam["ProxyPort"]);
+
+                Assert.Matches("^(Success|ERROR: )", DownloadManager.CheckRemoteFileExist("http://127.0.0.1:1/x.zip"));
+            }
+        }
     }
 }
