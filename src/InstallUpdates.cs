@@ -232,7 +232,7 @@ namespace SolvoRix
                     if (Global.SysParam["ProxyIP"] != null && Global.SysParam["ProxyIP"] != "")
                     {
                         int proxyPort = 3128;
-                        if (Global.SysParam["ProxyPort"] != "" && Global.SysParam["ProxyPort"] != "0") proxyPort = int.Parse(Global.SysParam["ProxyPort"]);
+                        if (!string.IsNullOrEmpty(Global.SysParam["ProxyPort"]) && Global.SysParam["ProxyPort"] != "0") proxyPort = int.Parse(Global.SysParam["ProxyPort"]);
                         System.Net.WebProxy myProxy = new System.Net.WebProxy(Global.SysParam["ProxyIP"], proxyPort);
                         if (Global.SysParam["ProxyUserName"] != null && Global.SysParam["ProxyUserName"] != "" && Global.SysParam["ProxyPassword"] != null && Global.SysParam["ProxyPassword"] != "")
                             myProxy.Credentials = new System.Net.NetworkCredential(Global.SysParam["ProxyUserName"], Global.SysParam["ProxyPassword"]);
