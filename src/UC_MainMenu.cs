@@ -116,8 +116,8 @@ namespace SolvoRix
                 // message label is checked second, so it wins when visible.
                 if (LBL_ASongName.Visible || ASongShow) ASongName = LBL_ASongName.Text;
                 if (LBL_AMsgName.Visible) ASongName = LBL_AMsgName.Text;
-                if (ASongName != "")
-                    ASongName = ASongName.Replace("- ", "").Replace("- ", "");
+                if (ASongName.StartsWith("- "))
+                    ASongName = ASongName.Substring(2);
 
                 if (Global.ZoneInfo["ZoneASong"] != "" && Global.ZoneAIsPlayingStart)
                 {
@@ -183,8 +183,11 @@ namespace SolvoRix
                                 // 350 px background, a total of 200000 ms and 150000 ms left: 350
                                 // - 150000*350/200000 = 350 - 262 = 88 px. Integer division
                                 // truncates, and a countdown below zero pushes the result past
-                                // 350, which the next line clamps.
-                                int iNewWidth = (PB_AProgressBarBG.Width - (Global.ZoneADuration * PB_AProgressBarBG.Width / int.Parse(Global.ZoneInfo["ZoneADuration"].ToString())));
+                                // 350, which the next line clamps. A total of zero or one that
+                                // does not parse shows the bar full.
+                                int ZoneATotal = 0;
+                                int.TryParse(Global.ZoneInfo["ZoneADuration"].ToString(), out ZoneATotal);
+                                int iNewWidth = ZoneATotal > 0 ? (PB_AProgressBarBG.Width - (Global.ZoneADuration * PB_AProgressBarBG.Width / ZoneATotal)) : PB_AProgressBarBG.Width;
                                 if (iNewWidth >= PB_AProgressBarBG.Width) iNewWidth = PB_AProgressBarBG.Width;
 
                                 PB_AProgressBar.Width = iNewWidth;
@@ -291,8 +294,8 @@ namespace SolvoRix
             {
                 if (LBL_BSongName.Visible || BSongShow) BSongName = LBL_BSongName.Text;
                 if (LBL_BMsgName.Visible) BSongName = LBL_BMsgName.Text;
-                if (BSongName != "")
-                    BSongName = BSongName.Replace("- ", "").Replace("- ", "");
+                if (BSongName.StartsWith("- "))
+                    BSongName = BSongName.Substring(2);
 
                 if (Global.ZoneInfo["ZoneBSong"] != "" && Global.ZoneBIsPlayingStart)
                 {
@@ -339,7 +342,9 @@ namespace SolvoRix
                                 Global.ZoneBDuration = Global.ZoneBDuration - (Timer_MainMenu.Interval + IntervalAdder);
                                 LBL_BRemainingTime.Text = Global.FormatTime(Global.ZoneBDuration / 1000).ToString();
 
-                                int iNewWidth = (PB_BProgressBarBG.Width - (Global.ZoneBDuration * PB_BProgressBarBG.Width / int.Parse(Global.ZoneInfo["ZoneBDuration"].ToString())));
+                                int ZoneBTotal = 0;
+                                int.TryParse(Global.ZoneInfo["ZoneBDuration"].ToString(), out ZoneBTotal);
+                                int iNewWidth = ZoneBTotal > 0 ? (PB_BProgressBarBG.Width - (Global.ZoneBDuration * PB_BProgressBarBG.Width / ZoneBTotal)) : PB_BProgressBarBG.Width;
                                 if (iNewWidth >= PB_BProgressBarBG.Width) iNewWidth = PB_BProgressBarBG.Width;
 
                                 PB_BProgressBar.Width = iNewWidth;
@@ -563,7 +568,8 @@ namespace SolvoRix
             if (ChName == "A")
             {
                 Global.ZoneADuration = -1;
-                btn_play_pause_A.Text = "Pause";
+                btn_play_pause_A.Tag = "Pause";
+                btn_play_pause_A.Image = Properties.Resources.btn_pause;
 
                 Global.ChannelACommandName = "prev";
             }
@@ -571,7 +577,8 @@ namespace SolvoRix
             if (ChName == "B")
             {
                 Global.ZoneBDuration = -1;
-                btn_play_pause_B.Text = "Pause";
+                btn_play_pause_B.Tag = "Pause";
+                btn_play_pause_B.Image = Properties.Resources.btn_pause;
 
                 Global.ChannelBCommandName = "prev";
             }

@@ -325,7 +325,8 @@ namespace SolvoRix.Tests
         {
             using (var z = new ZoneRun())
             {
-                z.M3u("101", null, "1001.mp3|6|0,First <Ann> [US]", "1002.mp3|6|0,Second <Bob> [US]");
+                // A title with "- " in it, and a track whose list gives it no duration.
+                z.M3u("101", null, "1001.mp3|6|0,First - Live <Ann> [US]", "1002.mp3|0|0,Second <Bob> [US]");
                 z.Mp3("1001.mp3", 6); z.Mp3("1002.mp3", 6);
                 z.Evt('A', ZoneRun.List("101.m3u", 600));
                 z.Folder.UseInProcess();
@@ -347,7 +348,7 @@ namespace SolvoRix.Tests
                     Assert.Equal("", Global.ChannelACommandName);
 
                     channel.Show();
-                    Assert.True(Pump(() => Text(home, "LBL_ASongName") == "- First"), Text(home, "LBL_ASongName"));
+                    Assert.True(Pump(() => Text(home, "LBL_ASongName") == "- First - Live"), Text(home, "LBL_ASongName"));
                     Assert.Equal("- Ann", Text(home, "LBL_AArtistName"));
                     Assert.Equal("- List 101", Text(home, "LBL_APlayListName"));
                     Assert.True(Pump(() => Text(home, "LBL_ARemainingTime") == "00:04"));
@@ -361,6 +362,9 @@ namespace SolvoRix.Tests
 
                     Click(home, "btn_next_A");
                     Assert.True(Pump(() => Text(home, "LBL_ASongName") == "- Second"));
+                    var ticks = Stopwatch.StartNew();
+                    Assert.True(Pump(() => ticks.Elapsed.TotalSeconds > 2));
+                    Assert.Equal("00:00", Text(home, "LBL_ARemainingTime"));
                     Assert.Equal(new[] { "1001", "1002" }, z.Plays('A'));
                     Assert.NotEmpty(z.Mci("close SolvoRix_A_1001 = 0"));
                     Assert.DoesNotContain(z.Folder.ReadLog("EventLst_A.log"), l => l.Contains("1001.mp3|Played"));
