@@ -298,6 +298,7 @@ private void Timer_songvolume_Tick(object sender, EventArgs e)
             {
                 try
                 {
+                    ObjChannelA.CurrentVolume = OriginalVolume;
                     Mp3Events.SetVolume('A', ObjChannelA.CurrentPlayingSong, OriginalVolume);
                 }
                 catch
@@ -347,7 +348,7 @@ private void TM_sng_updown_Tick(object sender, EventArgs e)
         if (ObjChannelA.CurrentVolume > 0)
         {
             TempVolume = OriginalVolume / ((Global.VideoFadeInDuration + 1) * 10);
-            ObjChannelA.CurrentVolume = ObjChannelA.CurrentVolume - TempVolume;
+            ObjChannelA.CurrentVolume = Math.Max(0, ObjChannelA.CurrentVolume - TempVolume);
             TempVolume = ObjChannelA.CurrentVolume;
 
             // Set Volume

@@ -294,6 +294,7 @@ private void Timer_songvolume_Tick(object sender, EventArgs e)
             {
                 try
                 {
+                    ObjChannelB.CurrentVolume = OriginalVolume;
                     Mp3Events.SetVolume('B', ObjChannelB.CurrentPlayingSong, OriginalVolume);
                 }
                 catch
@@ -341,7 +342,7 @@ private void TM_sng_updown_Tick(object sender, EventArgs e)
         if (ObjChannelB.CurrentVolume > 0)
         {
             TempVolume = OriginalVolume / ((Global.VideoFadeInDuration + 1) * 10);
-            ObjChannelB.CurrentVolume = ObjChannelB.CurrentVolume - TempVolume;
+            ObjChannelB.CurrentVolume = Math.Max(0, ObjChannelB.CurrentVolume - TempVolume);
             TempVolume = ObjChannelB.CurrentVolume;
 
             // Set Volume

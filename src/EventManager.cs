@@ -714,9 +714,9 @@ namespace SolvoRix
                     SetLastPlayedSongIndex(M3uFileName, SongIndex);
                     SavePlaylistLastPointer(M3uFileName, SongIndex.ToString());
 
-                    // After 11 failed tracks in a row the loop gives up; the k == 10 reset below
-                    // never takes effect first, because the check at 11 comes earlier.
-                    if (k > 10)
+                    // After 10 failed tracks in a row the loop gives up until the next call, so the
+                    // k == 10 reset below never takes effect.
+                    if (k >= 10)
                     {
                         break;
                     }
@@ -837,7 +837,7 @@ namespace SolvoRix
         {
             // The ending type defaults to 1 (crossfade-capable) when there is no metadata node.
             string Ending = "1", IsTrim = "No", StartPos = "-1", EndPos = "-1";
-            int FadeTime;
+            int FadeTime, TrimStart, TrimEnd;
 
             if (objXmlDoc != null)
             {
@@ -860,7 +860,9 @@ namespace SolvoRix
                     IsTrim = "No";
                 else
                 {
-                    CurrentSongDuration = int.Parse(EndPos) - int.Parse(StartPos);
+                    // An end that is not a positive number leaves the track untrimmed (Mp3Events plays it whole).
+                    if (int.TryParse(EndPos, out TrimEnd) && TrimEnd > 0 && int.TryParse(StartPos, out TrimStart))
+                        CurrentSongDuration = TrimEnd - TrimStart;
                 }
             }
 
@@ -1047,11 +1049,15 @@ namespace SolvoRix
 
                 int PlayResult = Mp3Events.PlayMp3(ToBePlayFile, Channel, Volume, Mp3File, Frm1);
                 // A result of 1 counts as a failed start, so the track is force-stopped without
-                // being logged.
+                // being logged. After an early start the previous track still plays: it stays the
+                // current track, so the stop reaches the failed one.
                 if (PlayResult == 1)
                 {
+                    string StillPlayingSong = PreviouslyPlayingSong, StillPlayingPlaylist = PreviouslyPlayingPlaylist;
+                    PreviouslyPlayingSong = ""; PreviouslyPlayingPlaylist = "";
                     IsPlaying = false;
                     StopPlayingAndLogIt(true, false);
+                    if (StillPlayingSong != "") { CurrentPlayingSong = StillPlayingSong; CurrentPlayingPlaylist = StillPlayingPlaylist; IsPlaying = true; }
                 }
                 else
                 {

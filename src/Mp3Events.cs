@@ -98,6 +98,12 @@ namespace SolvoRix
                             Global.WriteLine("Channel " + Channel + "|mciSendString: " + CommandPlayBackup + " (" + iReturn + ") - MSize: " + Global.GetEXEMemorySize());
 						}
 					}
+					else
+					{
+						// An end that is not a positive number is no trim: the whole file plays.
+						iReturn = (mciSendString(CommandPlayBackup, null, 0, notifyForm.Handle));
+						Global.WriteLine("Channel " + Channel + "|mciSendString: " + CommandPlayBackup + " (" + iReturn + ") - MSize: " + Global.GetEXEMemorySize());
+					}
 				}
 				else
 				{

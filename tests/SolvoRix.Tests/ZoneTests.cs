@@ -190,18 +190,22 @@ namespace SolvoRix.Tests
         }
 
         [Fact]
-        public void TrimmedTrackPlaysFromStartToEndAndFallsBackToStartWhenEndIsPastTheTrack()
+        public void TrimmedTrackPlaysFromStartToEndAndFallsBackToStartWhenEndIsPastTheTrackOrWholeWithoutAnEnd()
         {
             using (var z = new ZoneRun())
             {
                 z.M3u("101", "<S1001><IsTrim>Yes</IsTrim><StartPos>500</StartPos><EndPos>1500</EndPos></S1001>"
-                    + "<S1002><IsTrim>Yes</IsTrim><StartPos>1000</StartPos><EndPos>9000</EndPos></S1002>",
-                    "1001.mp3|3|0,A <X> [US]", "1002.mp3|2|0,B <X> [US]");
-                z.Mp3("1001.mp3", 3); z.Mp3("1002.mp3", 2);
+                    + "<S1002><IsTrim>Yes</IsTrim><StartPos>1000</StartPos><EndPos>9000</EndPos></S1002>"
+                    + "<S1003><IsTrim>Yes</IsTrim><StartPos>500</StartPos><EndPos>0</EndPos></S1003>"
+                    + "<S1004><IsTrim>Yes</IsTrim><StartPos>500</StartPos><EndPos>end</EndPos></S1004>",
+                    "1001.mp3|3|0,A <X> [US]", "1002.mp3|2|0,B <X> [US]", "1003.mp3|1|0,C <X> [US]", "1004.mp3|1|0,D <X> [US]");
+                z.Mp3("1001.mp3", 3); z.Mp3("1002.mp3", 2); z.Mp3("1003.mp3", 1); z.Mp3("1004.mp3", 1);
                 z.Evt('A', ZoneRun.List("101.m3u", 600));
                 z.Start();
 
-                Assert.True(z.WaitFor("Channel A|Played [101.m3u - 1002.mp3]"), z.Player.Output);
+                Assert.True(z.WaitFor("Channel A|Played [101.m3u - 1004.mp3]"), z.Player.Output);
+                Assert.StartsWith("play SolvoRix_A_1003 notify = 0", z.Mci("play SolvoRix_A_1003")[0]);
+                Assert.StartsWith("play SolvoRix_A_1004 notify = 0", z.Mci("play SolvoRix_A_1004")[0]);
                 Assert.StartsWith("play SolvoRix_A_1001 from 500 to 1500  notify = 0  [playing", z.Mci("play SolvoRix_A_1001")[0]);
                 Assert.StartsWith("SolvoRix_A_1001 reached 1500 ms", z.Mci("SolvoRix_A_1001 reached")[0]);
                 string[] plays = z.Mci("play SolvoRix_A_1002");
@@ -237,12 +241,16 @@ namespace SolvoRix.Tests
             using (var z = new ZoneRun(rule))
             {
                 z.M3u("101", null, "1001.mp3|1|0,A <X> [US]", "1002.mp3|1|0,B <X> [GB]");
+                z.M3u("201", null, "1001.mp3|1|0,A <X> [US]");
                 z.Mp3("1001.mp3", 1); z.Mp3("1002.mp3", 1);
                 z.Evt('A', ZoneRun.List("101.m3u", 600));
+                z.Evt('B', ZoneRun.List("201.m3u", 600));
                 z.Start();
 
+                // Zone B, whose every track is skipped, keeps trying without holding up zone A.
                 Assert.True(z.WaitFor("Channel A|Played [101.m3u - 1002.mp3]"), z.Player.Output);
                 Assert.DoesNotContain("1001", z.Plays('A'));
+                Assert.Empty(z.Plays('B'));
                 Assert.Contains(z.Folder.ReadLog("EventLst_A.log"), l => l.EndsWith("|SNGA|1001.mp3|Skipped by copyright country validation"));
             }
         }
@@ -290,6 +298,31 @@ namespace SolvoRix.Tests
                 while (watch.Elapsed.TotalSeconds < 12 && volumes().Last() != 500) Thread.Sleep(50);
                 Assert.InRange(DateTime.Now, end.AddSeconds(-2.5), end);
                 Assert.True(volumes().Length > 20, string.Join(",", volumes()));
+            }
+        }
+
+        [Fact]
+        public void VisualWindowDroppedWhileDuckedLeavesTheNextWindowTheFullVolumeToRestore()
+        {
+            using (var z = new ZoneRun("EnableVisual=1", "FadeInDuration=1", "FadeOutDuration=1", "MusicVolumeZoneA=50"))
+            {
+                z.M3u("101", null, "1001.mp3|40|0,A <X> [US]");
+                z.Mp3("1001.mp3", 40);
+                z.Evt('A', ZoneRun.List("101.m3u", 600));
+                z.Start();
+                Assert.True(z.WaitFor("Channel A|mciSendString: play SolvoRix_A_1001"), z.Player.Output);
+                Func<int[]> volumes = () => z.Mci("setaudio SolvoRix_A_1001 volume to").Select(l => int.Parse(l.Split(' ')[4])).ToArray();
+                Func<Func<bool>, bool> until = done => { var w = Stopwatch.StartNew(); while (w.Elapsed.TotalSeconds < 20 && !done()) Thread.Sleep(50); return done(); };
+
+                z.Evt('V', "WaitUntil -t \"" + ZoneRun.At(2) + "\"", "PlayFromList \"v.m3u\" -d -t \"" + ZoneRun.At(60) + "\"");
+                Assert.True(until(() => volumes().Contains(0)), string.Join(",", volumes()));
+                // The updated list drops the window while the zone is ducked: the volume comes back at once.
+                z.Evt('V');
+                Assert.True(until(() => volumes().Last() == 500), string.Join(",", volumes()));
+                DateTime end = DateTime.Now.AddSeconds(7);
+                z.Evt('V', "WaitUntil -t \"" + ZoneRun.At(3) + "\"", "PlayFromList \"v.m3u\" -d -t \"" + PlayerData.Clock(end) + "\"");
+                Assert.True(until(() => DateTime.Now > end.AddSeconds(1)));
+                Assert.Equal(500, volumes().Last());
             }
         }
     }
