@@ -100,7 +100,7 @@ namespace SolvoRix
         {
             try
             {
-                this.ParseEventList();
+                if (this.ParseEventList() == 0) return;
                 if (AlldaysEventList == null) return;
                 
             }
@@ -325,7 +325,7 @@ namespace SolvoRix
             // may not exist in this playlist. Either way, buffering restarts from song 0.
             if (MP3Collection[PointerIndex.ToString()] == null) PointerIndex = 0;
 
-            // Loops over the playlist repeatedly and exits only through one of the two returns
+            // Loops over the playlist repeatedly and exits only through one of the returns
             // below. When the end of the list is reached, it wraps to the first song, so a short
             // playlist can fill a long gap by repeating songs.
             while (true)
@@ -377,6 +377,8 @@ namespace SolvoRix
                         return;
                     }
                 }
+                // A whole pass from the first song that added no duration cannot reach either return.
+                if (PointerIndex == 0 && TempPlaylistFilledDuration == 0) return;
                 PointerIndex = 0; // Particular playlist song count is over, so try from first song of this playlist
             }
         }
@@ -400,7 +402,7 @@ namespace SolvoRix
                 }
 
                 long FilledBufDuration = GetFilledBufferDuration(); // Count size for all Buffers                
-                string[] MyKey = Key.Split('_');
+                string[] MyKey = Key.Split(new char[] { '_' }, 2);
                 string[] MyInfo = ValidatedSongs[Key].Split('_');
                 // Keys are "playlist_file" and values are "index_duration_usedcount", as built in
                 // GetValidatedSongsByPlaylistDuration.
@@ -661,7 +663,7 @@ namespace SolvoRix
             {
                 // Takes the part after the first '_' as the file name. This assumes the playlist
                 // name itself contains no '_'.
-                string FName = Key.Split('_')[1];
+                string FName = Key.Split(new char[] { '_' }, 2)[1];
                 if (FName == FileName)
                 {
                     return Key;
@@ -732,7 +734,7 @@ namespace SolvoRix
             foreach (string Key in BufferKeysCollection.AllKeys)
             {
                 Global.WriteLine("Buffering|MakeSpaceForValidatedSong: RemoveFromBuffer [" + Key + "]");
-                string[] FileName = Key.Split('_');
+                string[] FileName = Key.Split(new char[] { '_' }, 2);
                 // Keys have the form "playlist_file". Part 0 is the playlist and part 1 is the
                 // file name.
                 RemoveFromBuffer(FileName[1], FileName[0], true);

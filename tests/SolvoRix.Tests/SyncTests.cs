@@ -287,23 +287,33 @@ namespace SolvoRix.Tests
             {
                 InProcess(folder, "ServerURL=" + server.Url, "StreamingSize=1");
                 Assert.Equal(87, Global.BufferLimitInSeconds);
-                folder.WriteEncrypted("download/" + S + "_A.evt", "#" + Today + "\nPlayFromList \"big.m3u\" -d -t \"23:59:59\"\n#end\n");
+                // First a list whose lines carry no licence flag: nothing of it counts or can be buffered.
+                folder.WriteEncrypted("download/" + S + "_A.evt", "#" + Today + "\nPlayFromList \"bare.m3u\" -d -t \"" + PlayerData.Clock(DateTime.Now.AddMinutes(2)) +
+                    "\"\nPlayFromList \"big.m3u\" -d -t \"23:59:59\"\n#end\n");
+                folder.WriteEncrypted("Playlists/bare.m3u", "#EXTINF:30,Bare <A> [US]\n401.mp3\n");
                 var m3u = new StringBuilder();
                 for (int i = 1; i <= 5; i++)
                 {
-                    m3u.Append("#EXTINF:30|" + (i == 2 ? 0 : 1) + ",T" + i + " <A> [US]\n30" + i + ".mp3\n");
-                    File.WriteAllBytes(server.PathOf("master/EMaster/30" + i + ".mp3"), PlayerData.Mp3(1));
+                    string name = "30" + i + (i == 3 ? "_b" : "");
+                    m3u.Append("#EXTINF:30|" + (i == 2 ? 0 : 1) + ",T" + i + " <A> [US]\n" + name + ".mp3\n");
+                    File.WriteAllBytes(server.PathOf("master/EMaster/" + name + ".mp3"), PlayerData.Mp3(1));
                 }
                 folder.WriteEncrypted("Playlists/big.m3u", m3u.ToString());
                 try
                 {
                     BufferEventManager.StartBuffering();
                     Assert.True(Global.ObjBufferThread.Join(30000));
-                    // 301 (30 s), 302 unlicensed (plays, not buffered), 303 (60 s), 304 (90 s >= 87): stop.
-                    Assert.Equal(new[] { "big.m3u_301.mp3", "big.m3u_303.mp3", "big.m3u_304.mp3" },
+                    // 301 (30 s), 302 unlicensed (plays, not buffered), 303_b (60 s), 304 (90 s >= 87): stop.
+                    Assert.Equal(new[] { "big.m3u_301.mp3", "big.m3u_303_b.mp3", "big.m3u_304.mp3" },
                         Global.BufferEventList.Keys.Cast<string>().OrderBy(k => k));
                     Assert.DoesNotContain("305.mp3", server.Requests);
                     Assert.DoesNotContain("302.mp3", server.Requests);
+
+                    // A streaming size of 0 leaves no room: nothing is buffered.
+                    InProcess(folder, "ServerURL=" + server.Url, "StreamingSize=0");
+                    BufferEventManager.StartBuffering();
+                    Assert.True(Global.ObjBufferThread.Join(30000));
+                    Assert.Empty(Global.BufferEventList);
                 }
                 finally { Global.StopBufferThread(true); }
             }
