@@ -31,7 +31,6 @@ namespace SolvoRix
 
         private void FRM_Tray_Load(object sender, EventArgs e)
         {
-            this.components = new System.ComponentModel.Container();
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(FRM_Tray));
             this.Notify_App.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
 
@@ -83,6 +82,7 @@ namespace SolvoRix
 
         private void CMenu_App_Show_Click(object sender, EventArgs e)
         {
+            if (ObjFrm == null) return;
             if (ObjFrm.Visible == false)
             {
                 Global.WriteLine("TrayMenu|Show Application");
