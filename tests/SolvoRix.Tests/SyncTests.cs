@@ -381,7 +381,7 @@ namespace SolvoRix.Tests
             Assert.Equal(daily, Global.AutoConnectionStartTime);
             Assert.Equal(interval < daily ? interval : daily, Global.IntervalConnectionStartTime);
         }
-            [Fact]
+        [Fact]
         public void RunNeedingNoPlaylistsAfterOneThatDownloadedSomeRestartsBufferingForANewEventListA()
         {
             using (var folder = new PlayerFolder())
