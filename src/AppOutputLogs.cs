@@ -89,7 +89,7 @@ namespace SolvoRix
             }
             catch (Exception conex)
             {
-                strResult = "Error: Upload AppOutput Log file Connection - " + conex.Message.ToString();
+                strResult = "Error: Upload AppOutput Log file Connection - " + conex.Message;
             }
 
             if (responsebytes != null)

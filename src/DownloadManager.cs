@@ -628,7 +628,7 @@ namespace SolvoRix
 
                     if (File.Exists(UpdateSrcFilepath))
                     {
-                        string UpdtStr = wr.Headers["Last-Modified"].ToString();
+                        string UpdtStr = wr.Headers["Last-Modified"];
                         DateTime UpdtDFU = TimeZone.CurrentTimeZone.ToLocalTime(Global.DateTimeParse(UpdtStr, "M/d/yyyy h:m:s tt"));
 
                         FileInfo objFl = new FileInfo(UpdateSrcFilepath);
@@ -652,8 +652,8 @@ namespace SolvoRix
 
                             if (!ChckSize && wr.Headers["Content-Length"] != null)
                             {
-                                Global.WriteLine("MakeConnection|LocalFileSize: " + objFl.Length + " - ServerFilSize:" + wr.Headers["Content-Length"].ToString());
-                                if (objFl.Length == long.Parse(wr.Headers["Content-Length"].ToString()))
+                                Global.WriteLine("MakeConnection|LocalFileSize: " + objFl.Length + " - ServerFilSize:" + wr.Headers["Content-Length"]);
+                                if (objFl.Length == long.Parse(wr.Headers["Content-Length"]))
                                 {
                                     UpdateCheck = "Server file " + Path.GetFileName(UpdateSrcFilepath) + " no newer than local file";
                                 }

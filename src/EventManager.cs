@@ -62,7 +62,7 @@ namespace SolvoRix
 
             // The restart flag is read again on every parse. When it is 1, PlayMp3 lines are
             // skipped until a WaitUntil or PlayFromList line resets it to 0.
-            EventListRestartFlag = int.Parse(Global.SysParam["EventListRestartFlag"].ToString());
+            EventListRestartFlag = int.Parse(Global.SysParam["EventListRestartFlag"]);
 
             string EventFile = Global.DownloadPath + Global.SerialNumber + "_" + Channel + ".evt";
             if (!File.Exists(EventFile))
@@ -224,7 +224,7 @@ namespace SolvoRix
             if (NVC_PlayCommandLine != null)
             {
                 if (NVC_PlayCommandLine[CommandName] != null)
-                    val = NVC_PlayCommandLine[CommandName].ToString();
+                    val = NVC_PlayCommandLine[CommandName];
             }
 
             return val;
@@ -893,7 +893,7 @@ namespace SolvoRix
         {
             if (Global.SysParam["ShowAlbumArt"] != null && objXmlDoc != null)
             {
-                if (Global.SysParam["ShowAlbumArt"].ToString() == "1")
+                if (Global.SysParam["ShowAlbumArt"] == "1")
                 {
                     Global.SetZoneInfo(Channel, null, null, null, "", "0", null, null, null, null, null);
 
@@ -1230,7 +1230,7 @@ namespace SolvoRix
             {
                 XmlDocument xmlDoc = new XmlDocument();
                 xmlDoc.AppendChild(xmlDoc.CreateElement("playlists"));
-                Global.WriteFile(filePath, xmlDoc.OuterXml.ToString());
+                Global.WriteFile(filePath, xmlDoc.OuterXml);
                 xmlDoc = null;
             }
 

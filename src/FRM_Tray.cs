@@ -68,7 +68,7 @@ namespace SolvoRix
 
             if (Global.SysParam["HideMusicPlayer"] != null)
             {
-                if (Global.SysParam["HideMusicPlayer"].ToString() == "1")
+                if (Global.SysParam["HideMusicPlayer"] == "1")
                 {
                     ObjFrm.Visible = false;
                 }

@@ -53,14 +53,14 @@ namespace SolvoRix
 
             if (Global.SysParam["FadeInDuration"] != null)
             {
-                int.TryParse(Global.SysParam["FadeInDuration"].ToString(), out Global.VideoFadeInDuration);
+                int.TryParse(Global.SysParam["FadeInDuration"], out Global.VideoFadeInDuration);
             }
             else Global.VideoFadeInDuration = -1;
 
 
             if (Global.SysParam["FadeOutDuration"] != null)
             {
-                int.TryParse(Global.SysParam["FadeOutDuration"].ToString(), out Global.VideoFadeOutDuration);
+                int.TryParse(Global.SysParam["FadeOutDuration"], out Global.VideoFadeOutDuration);
             }
             else Global.VideoFadeOutDuration = -1;
 
@@ -85,7 +85,7 @@ namespace SolvoRix
 
                 if (!dialup)
                 {
-                    if (Global.SysParam["NetworkType"].ToString() == "STATICIP")
+                    if (Global.SysParam["NetworkType"] == "STATICIP")
                         NetworkSettings.ConfigureStatic();
                     else
                     {

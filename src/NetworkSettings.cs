@@ -113,7 +113,7 @@ namespace SolvoRix
                 int MaxCount = 0;
                 foreach (string skey in macCollection.Keys)
                 {
-                    string TcpMACAddress = (string)macCollection[skey];
+                    string TcpMACAddress = macCollection[skey];
                     int CharCount = GetCharsCount(TcpMACAddress);
                     if (CharCount > MaxCount)
                     {
@@ -267,21 +267,21 @@ namespace SolvoRix
                     {
                         ManagementBaseObject newGateway = null;
                         newGateway = objMO.GetMethodParameters("SetGateways");
-                        newGateway["DefaultIPGateway"] = new string[] { Global.SysParam["Gateway"].ToString() };
+                        newGateway["DefaultIPGateway"] = new string[] { Global.SysParam["Gateway"] };
                         objMO.InvokeMethod("SetGateways", newGateway, null);
                         newGateway = null;
 
                         ManagementBaseObject newIP = null;
                         newIP = objMO.GetMethodParameters("EnableStatic");
-                        newIP["IPAddress"] = new string[] { Global.SysParam["PlayerStaticIP"].ToString() };
-                        newIP["SubnetMask"] = new string[] { Global.SysParam["PlayerSubNetMask"].ToString() };
+                        newIP["IPAddress"] = new string[] { Global.SysParam["PlayerStaticIP"] };
+                        newIP["SubnetMask"] = new string[] { Global.SysParam["PlayerSubNetMask"] };
                         objMO.InvokeMethod("EnableStatic", newIP, null);
                         newIP = null;
 
                         //Set DNS.
                         ManagementBaseObject newDNS = null;
                         newDNS = objMO.GetMethodParameters("SetDNSServerSearchOrder");
-                        newDNS["DNSServerSearchOrder"] = String.IsNullOrEmpty(Global.SysParam["SecondaryDNSIP"]) ? new string[] { Global.SysParam["DNSIP"].ToString() } : new string[] { Global.SysParam["DNSIP"].ToString(), Global.SysParam["SecondaryDNSIP"].ToString() };
+                        newDNS["DNSServerSearchOrder"] = String.IsNullOrEmpty(Global.SysParam["SecondaryDNSIP"]) ? new string[] { Global.SysParam["DNSIP"] } : new string[] { Global.SysParam["DNSIP"], Global.SysParam["SecondaryDNSIP"] };
                         objMO.InvokeMethod("SetDNSServerSearchOrder", newDNS, null);
                         newDNS = null;
 
@@ -325,7 +325,7 @@ namespace SolvoRix
                 {
                     string[] IPAddressArr = (string[])objMO["IPAddress"];
                     if (IPAddressArr.Length != 0)
-                        Global.SysParam["PlayerStaticIP"] = IPAddressArr[0].ToString();
+                        Global.SysParam["PlayerStaticIP"] = IPAddressArr[0];
                     IPAddressArr = null;
                 }
 
@@ -334,7 +334,7 @@ namespace SolvoRix
                 {
                     string[] IPSubnetArr = (string[])objMO["IPSubnet"];
                     if (IPSubnetArr.Length != 0)
-                        Global.SysParam["PlayerSubNetMask"] = IPSubnetArr[0].ToString();
+                        Global.SysParam["PlayerSubNetMask"] = IPSubnetArr[0];
                     IPSubnetArr = null;
                 }
 
@@ -343,7 +343,7 @@ namespace SolvoRix
                 {
                     string[] DefaultIPGatewayArr = (string[])objMO["DefaultIPGateway"];
                     if (DefaultIPGatewayArr.Length != 0)
-                        Global.SysParam["Gateway"] = DefaultIPGatewayArr[0].ToString();
+                        Global.SysParam["Gateway"] = DefaultIPGatewayArr[0];
                     DefaultIPGatewayArr = null;
                 }
 
@@ -353,9 +353,9 @@ namespace SolvoRix
                 {
                     string[] DNSServerSearchOrderArr = (string[])objMO["DNSServerSearchOrder"];
                     if (DNSServerSearchOrderArr.Length != 0)
-                        Global.SysParam["DNSIP"] = DNSServerSearchOrderArr[0].ToString();
+                        Global.SysParam["DNSIP"] = DNSServerSearchOrderArr[0];
                     if (DNSServerSearchOrderArr.Length > 1)
-                        Global.SysParam["SecondaryDNSIP"] = DNSServerSearchOrderArr[1].ToString();
+                        Global.SysParam["SecondaryDNSIP"] = DNSServerSearchOrderArr[1];
                     DNSServerSearchOrderArr = null;
                 }
 

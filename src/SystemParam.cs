@@ -910,7 +910,7 @@ namespace SolvoRix
                         // Only a LogFileType of "full", in any letter case, turns file logging on.
                         // Any other present value turns it off.
                         Global.IsWriteLogFile = false;
-                        if (Global.SysParam["LogFileType"].ToString().ToLower() == "full")
+                        if (Global.SysParam["LogFileType"].ToLower() == "full")
                         {
                             Global.IsWriteLogFile = true;
                         }

@@ -128,12 +128,12 @@ namespace SolvoRix
                         // the duration to 0, while -1 stays only if the key parses to a negative
                         // number.
                         int ZoneADuration = -1;
-                        int.TryParse(Global.ZoneInfo["ZoneADuration"].ToString(), out ZoneADuration);
+                        int.TryParse(Global.ZoneInfo["ZoneADuration"], out ZoneADuration);
 
                         if (ZoneADuration > -1) Global.ZoneADuration = ZoneADuration;
 
                         // FormatTime receives whole seconds; the duration is kept in milliseconds.
-                        LBL_ARemainingTime.Text = Global.FormatTime(Global.ZoneADuration / 1000).ToString();
+                        LBL_ARemainingTime.Text = Global.FormatTime(Global.ZoneADuration / 1000);
 
                         if (Global.ZoneInfo["ZoneASong"].StartsWith("Msg_")) //메시지 음악
                         {
@@ -177,7 +177,7 @@ namespace SolvoRix
                                 // the 500 ms interval that is 505 ms per tick, or 502 ms when the
                                 // OS name contains "Win8".
                                 Global.ZoneADuration = Global.ZoneADuration - (Timer_MainMenu.Interval + IntervalAdder);
-                                LBL_ARemainingTime.Text = Global.FormatTime(Global.ZoneADuration / 1000).ToString();
+                                LBL_ARemainingTime.Text = Global.FormatTime(Global.ZoneADuration / 1000);
 
                                 // Bar width is the elapsed share of the background width. With a
                                 // 350 px background, a total of 200000 ms and 150000 ms left: 350
@@ -186,7 +186,7 @@ namespace SolvoRix
                                 // 350, which the next line clamps. A total of zero or one that
                                 // does not parse shows the bar full.
                                 int ZoneATotal = 0;
-                                int.TryParse(Global.ZoneInfo["ZoneADuration"].ToString(), out ZoneATotal);
+                                int.TryParse(Global.ZoneInfo["ZoneADuration"], out ZoneATotal);
                                 int iNewWidth = ZoneATotal > 0 ? (PB_AProgressBarBG.Width - (Global.ZoneADuration * PB_AProgressBarBG.Width / ZoneATotal)) : PB_AProgressBarBG.Width;
                                 if (iNewWidth >= PB_AProgressBarBG.Width) iNewWidth = PB_AProgressBarBG.Width;
 
@@ -303,11 +303,11 @@ namespace SolvoRix
                     if (BSongName != Global.ZoneInfo["ZoneBSong"] || Global.ZoneBDuration <= -1)
                     {
                         int ZoneBDuration = -1;
-                        int.TryParse(Global.ZoneInfo["ZoneBDuration"].ToString(), out ZoneBDuration);
+                        int.TryParse(Global.ZoneInfo["ZoneBDuration"], out ZoneBDuration);
 
                         if (ZoneBDuration > -1) Global.ZoneBDuration = ZoneBDuration;
 
-                        LBL_BRemainingTime.Text = Global.FormatTime(Global.ZoneBDuration / 1000).ToString();
+                        LBL_BRemainingTime.Text = Global.FormatTime(Global.ZoneBDuration / 1000);
 
                         if (Global.ZoneInfo["ZoneBSong"].StartsWith("Msg_")) //메시지 음악
                         {
@@ -340,10 +340,10 @@ namespace SolvoRix
                             else
                             {
                                 Global.ZoneBDuration = Global.ZoneBDuration - (Timer_MainMenu.Interval + IntervalAdder);
-                                LBL_BRemainingTime.Text = Global.FormatTime(Global.ZoneBDuration / 1000).ToString();
+                                LBL_BRemainingTime.Text = Global.FormatTime(Global.ZoneBDuration / 1000);
 
                                 int ZoneBTotal = 0;
-                                int.TryParse(Global.ZoneInfo["ZoneBDuration"].ToString(), out ZoneBTotal);
+                                int.TryParse(Global.ZoneInfo["ZoneBDuration"], out ZoneBTotal);
                                 int iNewWidth = ZoneBTotal > 0 ? (PB_BProgressBarBG.Width - (Global.ZoneBDuration * PB_BProgressBarBG.Width / ZoneBTotal)) : PB_BProgressBarBG.Width;
                                 if (iNewWidth >= PB_BProgressBarBG.Width) iNewWidth = PB_BProgressBarBG.Width;
 

@@ -418,7 +418,7 @@ namespace SolvoRix
 
 		private void SaveCalled()
 		{
-			if (this.TB_Password.Text.ToString().Trim() == "")
+			if (this.TB_Password.Text.Trim() == "")
 			{
 				this.TB_Password.Focus();
 				Global.Alert("Please enter password");
@@ -428,9 +428,9 @@ namespace SolvoRix
 				string text = "";
 				if (Global.SysParam["AdminPassword"] != null)
 				{
-					text = this.Decrypt(Global.SysParam["AdminPassword"].ToString());
+					text = this.Decrypt(Global.SysParam["AdminPassword"]);
 				}
-				if (text == this.TB_Password.Text.ToString().Trim())
+				if (text == this.TB_Password.Text.Trim())
 				{
 					this.GB_Login.Visible = false;
 					this.GB_InternetSetting.Visible = true;
