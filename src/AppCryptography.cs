@@ -44,8 +44,7 @@ namespace SolvoRix
 
                 cryptoStream = null;
                 rijndaelManaged = null;
-                System.Text.ASCIIEncoding encoding1 = new System.Text.ASCIIEncoding();
-                strResult = encoding1.GetString(memoryStream.ToArray());
+                strResult = asc.GetString(memoryStream.ToArray());
                 memoryStream.Close();
                 memoryStream.Dispose();
                 memoryStream = null;
@@ -70,8 +69,7 @@ namespace SolvoRix
                     key = GetSaltByteArray();
                 else if (Password != "")
                     key = UE.GetBytes(Password);
-                UnicodeEncoding UE1 = new UnicodeEncoding();
-                byte[] vectorbytes = UE1.GetBytes("SALT_PLACEHOLDER");
+                byte[] vectorbytes = GetSaltByteArray();
 
                 MemoryStream memoryStream = new MemoryStream();
                 RijndaelManaged rijndaelManaged = new RijndaelManaged();

@@ -78,8 +78,7 @@ namespace SolvoRix
                 client.Proxy = wp;
             }
             client.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
-            string url;
-            url = Global.SysParam["ServerURL"].Trim(new char[] { '/' }) + "/postcrpl_logs/post_appoutput_log.aspx?type=enc";
+            string url = Global.SysParam["ServerURL"].Trim(new char[] { '/' }) + "/postcrpl_logs/post_appoutput_log.aspx?type=enc";
 
             try
             {

@@ -676,8 +676,7 @@ namespace SolvoRix
         {
             if (Global.BufferPlayListIndex[M3uFileName] != null)
             {
-                int LastBufferedIndex = 0;
-                LastBufferedIndex = int.Parse(Global.BufferPlayListIndex[M3uFileName]);
+                int LastBufferedIndex = int.Parse(Global.BufferPlayListIndex[M3uFileName]);
                 int LastPlayedIndex = 0;
                 if (Global.ChannelAPlayListIndex[M3uFileName] != null) LastPlayedIndex = int.Parse(Global.ChannelAPlayListIndex[M3uFileName]);
                 // The pointer only moves forward. A buffered pointer ahead of the played one is

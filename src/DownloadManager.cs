@@ -294,7 +294,6 @@ namespace SolvoRix
             string URLUpdateApp = Global.GenerateHardURL(".zip", UpdtApp);
             string ZipUpdatedExe_Path = Global.TempPath + fileName;
             string s = WebConnect(URLUpdateApp, ZipUpdatedExe_Path, true);
-            StringBuilder lSB = new StringBuilder();
 
             if (s == "Success")
             {
@@ -906,13 +905,12 @@ namespace SolvoRix
                         string PlayFilePath = Global.M3uPath + PrevFailOver;
                         if (!File.Exists(PlayFilePath)) return FolChng;
 
-                        string[] lin = Global.ReadAllLines(PlayFilePath);
-                        for (int i = 0; i < lin.Length; i++)
+                        string[] Lines = Global.ReadAllLines(PlayFilePath);
+                        for (int i = 0; i < Lines.Length; i++)
                         {
-                            string str = lin[i];
-                            if (!str.StartsWith("#") && str != "" && str != null)
+                            string SongFL = Lines[i];
+                            if (!SongFL.StartsWith("#") && SongFL != "" && SongFL != null)
                             {
-                                string SongFL = str;
                                 if (DwnldStr.IndexOf(SongFL) < 0)
                                 {
                                     Global.WriteLine("FailoverChanged|Deleted Song - " + SongFL);

@@ -129,11 +129,10 @@ namespace SolvoRix
 
                 if (startArr > 0 && sArr.Length >= startArr + 1 && sArr[startArr].Trim('"').Length == 10)
                 {
-                    DateTime test = Global.DateTimeParse("01/01/1900 00:00:00","MM/dd/yyyy HH:mm:ss");
                     string sForCompare = sArr[startArr].Trim('"') + " 00:00:00";
-                    test = Global.DateTimeParse(sForCompare, "MM-dd-yyyy HH:mm:ss");
+                    DateTime ListDate = Global.DateTimeParse(sForCompare, "MM-dd-yyyy HH:mm:ss");
 
-                    if (test != DateTime.MinValue) Valid = true;
+                    if (ListDate != DateTime.MinValue) Valid = true;
                 }
             } else {
                 if (CommandLine.StartsWith("Msg_") && CommandLine.IndexOf(".") > 0) Valid = true;
@@ -151,8 +150,6 @@ namespace SolvoRix
                 return;
             }
             line = line.Substring(fileName.Length).Trim(' ');
-
-            bool sync = (line.IndexOf("-v ") >= 0 ? true : false); 
 
             string determine_date = "";
             if (line.IndexOf("-d") >= 0)

@@ -245,9 +245,8 @@ namespace SolvoRix
                 case "waituntil":
                     if (split.Length >= 3)
                     {
-                        DateTime waituntil = Global.DateTimeParse("01/01/1900 00:00:00", "MM/dd/yyyy HH:mm:ss");
                         string waituntilDate = Global.GetDate() + " " + split[2].Trim('\"');
-                        waituntil = Global.DateTimeParse(waituntilDate);
+                        DateTime waituntil = Global.DateTimeParse(waituntilDate);
                         // The check compares against the formatted MinValue text, so it depends on
                         // the current culture printing it as "1/1/0001 ".
                         if (waituntil.ToString().IndexOf("1/1/0001 ") < 0)
@@ -259,9 +258,8 @@ namespace SolvoRix
                     {
                         if (split[1].Trim('\"').EndsWith(".m3u"))
                         {
-                            DateTime waituntil = Global.DateTimeParse("01/01/1900 00:00:00", "MM/dd/yyyy HH:mm:ss");
                             string waituntilDate = Global.GetDate() + " " + split[4].Trim('\"');
-                            waituntil = Global.DateTimeParse(waituntilDate);
+                            DateTime waituntil = Global.DateTimeParse(waituntilDate);
                             if (waituntil.ToString().IndexOf("1/1/0001 ") < 0)
                                 RetVal = true;
                         }
@@ -1352,12 +1350,9 @@ namespace SolvoRix
             if (CurrentSongDuration != 0)
                 CurrentSongDuration = CurrentSongDuration * 1000;
 
-            int licenseType = 0;
             // The license type sits between the first "|" and the first ","; for
-            // "#EXTINF:180|1,Title" it parses to 1. If that text is not a number, the value stays
-            // 0.
-            int.TryParse(line.Substring(line.IndexOf("|") + 1, line.IndexOf(",") - (line.IndexOf("|") + 1)), out licenseType);
-            LicenseType = licenseType;
+            // "#EXTINF:180|1,Title" it parses to 1. If that text is not a number, the value is 0.
+            int.TryParse(line.Substring(line.IndexOf("|") + 1, line.IndexOf(",") - (line.IndexOf("|") + 1)), out LicenseType);
 
             SongTitle = line.Substring(line.IndexOf(",") + 1);
 

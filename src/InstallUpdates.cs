@@ -256,10 +256,8 @@ namespace SolvoRix
                 {
                     TimeStamp = MakeDateString(TimeStamp);
                     System.DateTime oldTime = DateTime.Now;
-                    System.DateTime currentTime = DateTime.Now;
-                    currentTime = Global.DateTimeParse(TimeStamp);
-                    SystemDateTime.SystemTime MyTime;
-                    MyTime = new SystemDateTime.SystemTime();
+                    System.DateTime currentTime = Global.DateTimeParse(TimeStamp);
+                    SystemDateTime.SystemTime MyTime = new SystemDateTime.SystemTime();
                     MyTime.wYear = (short)currentTime.Year;
                     MyTime.wMonth = (short)currentTime.Month;
                     MyTime.wDay = (short)currentTime.Day;
@@ -267,7 +265,7 @@ namespace SolvoRix
                     MyTime.wMinute = (short)currentTime.Minute;
                     MyTime.wSecond = (short)currentTime.Second;
                     MyTime.wMilliseconds = (short)currentTime.Millisecond;
-                    int x = SystemDateTime.SetLocalTime(ref MyTime);
+                    SystemDateTime.SetLocalTime(ref MyTime);
                     if (Math.Abs(oldTime.Subtract(currentTime).TotalMinutes) < 1)
                     {
                         SystemLogs.WriteUpdateRoutine_LogFile("Synchronous system time but no update found");
@@ -316,11 +314,10 @@ namespace SolvoRix
 
                 List<ZipStorer.ZipFileEntry> dir = zip.ReadCentralDir();
                 String Path;
-                bool blnAppExtracted;   
                 foreach (ZipStorer.ZipFileEntry entry in dir)
                 {
                     Path = System.IO.Path.Combine(Global.TempPath + updtfilename, System.IO.Path.GetFileName(entry.FilenameInZip));
-                    blnAppExtracted = zip.ExtractFile(entry, Path);
+                    zip.ExtractFile(entry, Path);
                 }
                 zip.Close();
             }
@@ -372,11 +369,10 @@ namespace SolvoRix
             
                 List<ZipStorer.ZipFileEntry> dir = zip.ReadCentralDir();
                 String Path;
-                bool blnAppExtracted;
                 foreach (ZipStorer.ZipFileEntry entry in dir)
                 {
                     Path = System.IO.Path.Combine(Global.TempPath + Global.SerialNumber, System.IO.Path.GetFileName(entry.FilenameInZip));
-                    blnAppExtracted = zip.ExtractFile(entry, Path);
+                    zip.ExtractFile(entry, Path);
                 }
                 zip.Close();
             }

@@ -33,15 +33,14 @@ namespace SolvoRix
                 //granting permission to the public for the application data folder
                 FolderPermissions.SetFolderPermissions(folder);
 
-                string _sourceDir = appPath;
                 System.Security.Principal.SecurityIdentifier BUILTIN_USERS_SID = new System.Security.Principal.SecurityIdentifier(System.Security.Principal.WellKnownSidType.BuiltinUsersSid, null);
-                System.Security.AccessControl.FileSystemAccessRule oFSAccessRuleForLANSARA = new System.Security.AccessControl.FileSystemAccessRule(BUILTIN_USERS_SID, System.Security.AccessControl.FileSystemRights.Write, System.Security.AccessControl.AccessControlType.Allow);
+                System.Security.AccessControl.FileSystemAccessRule UsersWriteRule = new System.Security.AccessControl.FileSystemAccessRule(BUILTIN_USERS_SID, System.Security.AccessControl.FileSystemRights.Write, System.Security.AccessControl.AccessControlType.Allow);
 
-                if (!String.IsNullOrEmpty(_sourceDir) && System.IO.Directory.Exists(_sourceDir))
+                if (!String.IsNullOrEmpty(appPath) && System.IO.Directory.Exists(appPath))
                 {
-                    System.Security.AccessControl.DirectorySecurity ds = System.IO.Directory.GetAccessControl(_sourceDir);
-                    ds.AddAccessRule(oFSAccessRuleForLANSARA);
-                    System.IO.Directory.SetAccessControl(_sourceDir, ds);
+                    System.Security.AccessControl.DirectorySecurity ds = System.IO.Directory.GetAccessControl(appPath);
+                    ds.AddAccessRule(UsersWriteRule);
+                    System.IO.Directory.SetAccessControl(appPath, ds);
                 }
             }
             catch

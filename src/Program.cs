@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.ObjectModel;
 using System.Windows.Forms;
 using System.IO;
@@ -68,12 +67,11 @@ namespace SolvoRix
             private void Run(ReadOnlyCollection<string> commandLineArgs)
             {
                 //get command line args as string array
-                ArrayList list = new ArrayList(commandLineArgs);
-                string[] sl = (string[])list.ToArray(typeof(string));
+                string[] Args = commandLineArgs.ToArray();
 
-                if (sl.Length > 0)
+                if (Args.Length > 0)
                 {
-                    foreach (string s in sl)
+                    foreach (string s in Args)
                     {
                         if (s == "-verify")
                         {
@@ -115,10 +113,10 @@ namespace SolvoRix
                         }
                     }
 
-                    RunApplication(sl);
+                    RunApplication(Args);
                 }
                 else
-                    RunApplication(sl);
+                    RunApplication(Args);
             }
 
             private void RunApplication(String[] commandLine)

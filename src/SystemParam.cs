@@ -128,7 +128,6 @@ namespace SolvoRix
                     {
                         ParamContent = ParamContent.Remove(0, ParamContent.IndexOf("|") + 1);
                         ParamContent = ParamContent.Trim();
-                        string ParamNameTemp = ParamContent.Substring(0, ParamContent.IndexOf("=")).Trim();
 
                         ParamContent = ParamContent.Remove(0, ParamContent.IndexOf("=") + 1);
                         return ParamContent.Trim();
@@ -156,7 +155,6 @@ namespace SolvoRix
             string ParamFilePath = GetParamFilePath();
             if (ParamFilePath == "") return;
             
-            char[] delemiters = new char[] { '|', '=' };
             string[] ParamContents = Global.ReadAllLines(ParamFilePath);
             if (ParamContents.Length > 0)
             {
