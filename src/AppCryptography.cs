@@ -15,11 +15,11 @@ namespace SolvoRix
             try
             {
                 byte[] headerPassword = new byte[16];
-                byte[] arr1 = File.ReadAllBytes(FilePath);
+                byte[] FileBytes = File.ReadAllBytes(FilePath);
 
                 for (int t = 0; t < 16; t++)
                 {
-                    headerPassword[t] = arr1[t];
+                    headerPassword[t] = FileBytes[t];
                 }
 
                 ASCIIEncoding asc = new System.Text.ASCIIEncoding();
@@ -31,7 +31,7 @@ namespace SolvoRix
                 RijndaelManaged rijndaelManaged = new RijndaelManaged();
                 rijndaelManaged.BlockSize = 256;
                 CryptoStream cryptoStream = new CryptoStream(memoryStream, rijndaelManaged.CreateDecryptor(key, vectorbytes), CryptoStreamMode.Write);
-                cryptoStream.Write(arr1, 16, arr1.Length - 16);
+                cryptoStream.Write(FileBytes, 16, FileBytes.Length - 16);
 
                 try
                 {
@@ -48,7 +48,7 @@ namespace SolvoRix
                 memoryStream.Close();
                 memoryStream.Dispose();
                 memoryStream = null;
-                arr1 = null;
+                FileBytes = null;
 
             }
             catch (Exception ex)
@@ -75,8 +75,8 @@ namespace SolvoRix
                 RijndaelManaged rijndaelManaged = new RijndaelManaged();
                 rijndaelManaged.BlockSize = 256;
                 CryptoStream cryptoStream = new CryptoStream(memoryStream, rijndaelManaged.CreateDecryptor(key, vectorbytes), CryptoStreamMode.Write);
-                byte[] arr1 = Convert.FromBase64String(Content);
-                cryptoStream.Write(arr1, 0, arr1.Length);
+                byte[] ContentBytes = Convert.FromBase64String(Content);
+                cryptoStream.Write(ContentBytes, 0, ContentBytes.Length);
 
                 try
                 {
@@ -116,8 +116,8 @@ namespace SolvoRix
                 rijndaelManaged.BlockSize = 256;
                 MemoryStream memoryStream = new MemoryStream();
                 CryptoStream cryptoStream = new CryptoStream(memoryStream, rijndaelManaged.CreateEncryptor(key, vectorbytes), CryptoStreamMode.Write);
-                byte[] arr1 = Encoding.UTF8.GetBytes(Content);
-                cryptoStream.Write(arr1, 0, arr1.Length);
+                byte[] ContentBytes = Encoding.UTF8.GetBytes(Content);
+                cryptoStream.Write(ContentBytes, 0, ContentBytes.Length);
                 try
                 {
                     cryptoStream.FlushFinalBlock();
@@ -168,8 +168,8 @@ namespace SolvoRix
             rijndaelManaged.BlockSize = 256;
             MemoryStream memoryStream = new MemoryStream();
             CryptoStream cryptoStream = new CryptoStream(memoryStream, rijndaelManaged.CreateEncryptor(key, vectorbytes), CryptoStreamMode.Write);
-            byte[] arr1 = Encoding.UTF8.GetBytes(Content);
-            cryptoStream.Write(arr1, 0, arr1.Length);
+            byte[] ContentBytes = Encoding.UTF8.GetBytes(Content);
+            cryptoStream.Write(ContentBytes, 0, ContentBytes.Length);
             try
             {
                 cryptoStream.FlushFinalBlock();

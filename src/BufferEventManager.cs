@@ -248,10 +248,10 @@ namespace SolvoRix
             string TempPrevTime = Global.GetDate() + " 00:00:00";
             long FutureBufferDuration = 0;
 
-            foreach (string myobj in AlldaysEventList) //this loop can work for atleast one playlist
+            foreach (string EventLine in AlldaysEventList) //this loop can work for atleast one playlist
             {
-                String[] MyInfo = myobj.Split(' ');
-                Global.WriteLine_Temp("Buffering|GetValidatedSongs (myObj) =" + myobj);
+                String[] MyInfo = EventLine.Split(' ');
+                Global.WriteLine_Temp("Buffering|GetValidatedSongs (myObj) =" + EventLine);
                 if (MyInfo[0].ToLower() == "playfromlist")
                 {
                     // The playlist name is lower-cased and stripped of quotes, so it matches the
@@ -552,10 +552,10 @@ namespace SolvoRix
                 string MyData = line.Substring(0, line.IndexOf(","));
                 if (MyData.IndexOf("|") > 0)
                 {
-                    string HBBInfo = MyData.Substring(MyData.IndexOf(":") + 1, MyData.IndexOf("|") - (MyData.IndexOf(":") + 1));
+                    string DurationText = MyData.Substring(MyData.IndexOf(":") + 1, MyData.IndexOf("|") - (MyData.IndexOf(":") + 1));
                     // int.Parse throws if the duration is not numeric. The exception reaches the
                     // catch in ValidateBuffer.
-                    SongDuration = int.Parse(HBBInfo);
+                    SongDuration = int.Parse(DurationText);
 
                     int IsUsable = 0; // "0" marks the song as not for this station
                     int.TryParse(MyData.Split('|')[1], out IsUsable);
@@ -607,24 +607,24 @@ namespace SolvoRix
         private static void SongsInPlaylist(string M3uFileName, ref NameValueCollection MP3Collection, ref NameValueCollection MP3DataCollection, bool BySongName)
         {
             string InputFile = Global.M3uPath + M3uFileName;
-            string[] Z = Global.ReadAllLines(InputFile);
+            string[] Lines = Global.ReadAllLines(InputFile);
             int SongCount = 0;
-            for (int i = 0; i < Z.Length; i++)
+            for (int i = 0; i < Lines.Length; i++)
             {
-                string Y = Z[i];
-                if (!Y.StartsWith("#") && Y != "" && Y != null)
+                string Line = Lines[i];
+                if (!Line.StartsWith("#") && Line != "" && Line != null)
                 {
                     // With BySongName, the mapping is reversed: name to index instead of index to
                     // name.
-                    if (BySongName) MP3Collection.Add(Y, SongCount.ToString()); else MP3Collection.Add(SongCount.ToString(), Y);
+                    if (BySongName) MP3Collection.Add(Line, SongCount.ToString()); else MP3Collection.Add(SongCount.ToString(), Line);
                     SongCount++;
                 }
-                else if (Y.StartsWith("#EXTINF:"))
+                else if (Line.StartsWith("#EXTINF:"))
                 {
-                    MP3DataCollection.Add(SongCount.ToString(), Y);
+                    MP3DataCollection.Add(SongCount.ToString(), Line);
                 }
             }
-            Z = null;
+            Lines = null;
         }
 
         #endregion

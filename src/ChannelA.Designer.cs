@@ -37,7 +37,7 @@ private void ChannelA_Load(object sender, System.EventArgs e)
 	Visible = false;				// Make hidden
 
 	ObjChannelA.Channel = 'A';
-	ObjChannelA.Frm1 = this;
+	ObjChannelA.NotifyForm = this;
 
 	ParsedDay = ObjChannelA.ParseEventList();
 
@@ -230,10 +230,10 @@ private void StartPlayingSong(bool FromFadeTimer)
 
 private void Timer_songvolume_Tick(object sender, EventArgs e)
 {
-    string testsong = "";
+    string PlayingSong = "";
     try
     {
-        testsong = ObjChannelA.CurrentPlayingSong;
+        PlayingSong = ObjChannelA.CurrentPlayingSong;
         if (ObjChannelA.CurrentPlayingSong == "")
         {
             return;
@@ -242,35 +242,35 @@ private void Timer_songvolume_Tick(object sender, EventArgs e)
     catch
     {
     }
-    if (testsong == "")
+    if (PlayingSong == "")
     {
         return;
     }
 
-    var arr = Global.CallVideoTimeFrame();
+    var TimeFrame = Global.CallVideoTimeFrame();
 
-    var fadein_test = arr[0];
-    var fadeout_test = arr[1];
-    var fadegoing = arr[2];
+    var SecondsToFadeIn = TimeFrame[0];
+    var SecondsToFadeOut = TimeFrame[1];
+    var SecondsToFrameEnd = TimeFrame[2];
 
-    if (fadegoing > 0)
+    if (SecondsToFrameEnd > 0)
     {
         if (Global.VideoFadeInDuration == 0 || Global.VideoFadeOutDuration == 0)
         {
             // Mute the Volume as user given 0
 
-            if (fadeout_test <= 0)
+            if (SecondsToFadeOut <= 0)
             {
                 Mp3Events.UnMuteVolume('A', ObjChannelA.CurrentPlayingSong);
             }
-            else if (fadein_test <= 0)
+            else if (SecondsToFadeIn <= 0)
             {
                 Mp3Events.MuteVolume('A', ObjChannelA.CurrentPlayingSong);
             }
         }
         else
         {
-            if (fadein_test <= 0)
+            if (SecondsToFadeIn <= 0)
             {
                 if (TM_sng_updown.Enabled == false)
                 {
@@ -284,7 +284,7 @@ private void Timer_songvolume_Tick(object sender, EventArgs e)
                 }
             }
 
-            if (fadeout_test <= 0)
+            if (SecondsToFadeOut <= 0)
             {
                 DescreseFlag = false;
             }
@@ -321,10 +321,10 @@ private void Timer_songvolume_Tick(object sender, EventArgs e)
 
 private void TM_sng_updown_Tick(object sender, EventArgs e)
 {
-    string testsong = "";
+    string PlayingSong = "";
     try
     {
-        testsong = ObjChannelA.CurrentPlayingSong;
+        PlayingSong = ObjChannelA.CurrentPlayingSong;
         if (ObjChannelA.CurrentPlayingSong == "")
         {
             return;
@@ -333,7 +333,7 @@ private void TM_sng_updown_Tick(object sender, EventArgs e)
     catch
     {
     }
-    if (testsong == "")
+    if (PlayingSong == "")
     {
         return;
     }

@@ -36,7 +36,7 @@ private void ChannelB_Load(object sender, System.EventArgs e)
 	Visible = false;				// Make hidden
 
 	ObjChannelB.Channel = 'B';
-	ObjChannelB.Frm1 = this;
+	ObjChannelB.NotifyForm = this;
 	ParsedDay = ObjChannelB.ParseEventList();
 
 	Position = 0L;
@@ -226,10 +226,10 @@ private void StartPlayingSong(bool FromFadeTimer)
 
 private void Timer_songvolume_Tick(object sender, EventArgs e)
 {
-    string testsong = "";
+    string PlayingSong = "";
     try
     {
-        testsong = ObjChannelB.CurrentPlayingSong;
+        PlayingSong = ObjChannelB.CurrentPlayingSong;
         if (ObjChannelB.CurrentPlayingSong == "")
         {
             return;
@@ -238,35 +238,35 @@ private void Timer_songvolume_Tick(object sender, EventArgs e)
     catch
     {
     }
-    if (testsong == "")
+    if (PlayingSong == "")
     {
         return;
     }
 
-    var arr = Global.CallVideoTimeFrame();
+    var TimeFrame = Global.CallVideoTimeFrame();
 
-    var fadein_test = arr[0];
-    var fadeout_test = arr[1];
-    var fadegoing = arr[2];
+    var SecondsToFadeIn = TimeFrame[0];
+    var SecondsToFadeOut = TimeFrame[1];
+    var SecondsToFrameEnd = TimeFrame[2];
 
-    if (fadegoing > 0)
+    if (SecondsToFrameEnd > 0)
     {
         if (Global.VideoFadeInDuration == 0 || Global.VideoFadeOutDuration == 0)
         {
             // Mute the Volume as user given 0
 
-            if(fadeout_test <= 0)
+            if(SecondsToFadeOut <= 0)
             {
                 Mp3Events.UnMuteVolume('B', ObjChannelB.CurrentPlayingSong);
             }
-            else if(fadein_test <= 0)
+            else if(SecondsToFadeIn <= 0)
             {
                 Mp3Events.MuteVolume('B', ObjChannelB.CurrentPlayingSong);
             }
         }
         else
         {
-            if (fadein_test <= 0)
+            if (SecondsToFadeIn <= 0)
             {
                 if (TM_sng_updown.Enabled == false)
                 {
@@ -280,7 +280,7 @@ private void Timer_songvolume_Tick(object sender, EventArgs e)
                 }
             }
 
-            if (fadeout_test <= 0)
+            if (SecondsToFadeOut <= 0)
             {
                 DescreseFlag = false;
             }
@@ -317,10 +317,10 @@ private void Timer_songvolume_Tick(object sender, EventArgs e)
 
 private void TM_sng_updown_Tick(object sender, EventArgs e)
 {
-    string testsong = "";
+    string PlayingSong = "";
     try
     {
-        testsong = ObjChannelB.CurrentPlayingSong;
+        PlayingSong = ObjChannelB.CurrentPlayingSong;
         if (ObjChannelB.CurrentPlayingSong == "")
         {
             return;
@@ -329,7 +329,7 @@ private void TM_sng_updown_Tick(object sender, EventArgs e)
     catch
     {
     }
-    if (testsong == "")
+    if (PlayingSong == "")
     {
         return;
     }

@@ -15,9 +15,9 @@ class DownloadAlbumArt
         // AlbumArt needs a dot: "a.b.jpg" gives extension ".jpg" and path "Songs_Images\a.b".
         string imageurl = Global.GenerateHardURL(AlbumArt.Substring(AlbumArt.LastIndexOf('.')), "Songs_Images\\" + AlbumArt.Substring(0, AlbumArt.LastIndexOf('.')));
 
-        string sret = DownloadManager.WebConnect(imageurl, Global.TempPath + AlbumArt, false);
+        string DownloadResult = DownloadManager.WebConnect(imageurl, Global.TempPath + AlbumArt, false);
 
-		if (sret.ToLower().IndexOf("success") >= 0)
+		if (DownloadResult.ToLower().IndexOf("success") >= 0)
 		{
 			Global.DeleteFileByCheckingExist(destalbumart);
 			Global.MoveFile(Global.TempPath + AlbumArt, destalbumart);

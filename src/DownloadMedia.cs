@@ -65,8 +65,8 @@ namespace SolvoRix
             string[] archive = Directory.GetFiles(path, "*." + Extension);
             foreach (string file in archive)
             {
-                string file1 = Path.GetFileName(file);
-                if (ArchiveFiles[file1] == null) ArchiveFiles.Add(file1, "0");
+                string FileName = Path.GetFileName(file);
+                if (ArchiveFiles[FileName] == null) ArchiveFiles.Add(FileName, "0");
             }
         }
 
@@ -111,17 +111,17 @@ namespace SolvoRix
             if (sArr.Length >= 3)
             {
                 #region "Get Filename"
-                string line1 = sArr[0];
-                if (line1.IndexOf(".") < 0) return false;
+                string FileName = sArr[0];
+                if (FileName.IndexOf(".") < 0) return false;
 
                 int startArr = 3;
-                string fileExt = sArr[0].Substring(line1.LastIndexOf('.'));
+                string fileExt = sArr[0].Substring(FileName.LastIndexOf('.'));
                 switch(fileExt.ToLower())
                 {
                     case ".mp3": startArr = 3; break;
                     case ".m3u": case ".s3u": startArr = 2; break;
                     default:
-                        if (line1.ToLower().StartsWith("t_albumart")) startArr = 2;
+                        if (FileName.ToLower().StartsWith("t_albumart")) startArr = 2;
                         else startArr = 3;
                         break;
                 }

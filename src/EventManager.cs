@@ -13,7 +13,7 @@ namespace SolvoRix
         #region All Variables
 
         public char Channel = 'A';
-        public Form Frm1 = null;
+        public Form NotifyForm = null;
 
         public string CurrentPlayingSong = "";
         string PreviouslyPlayingSong = "";
@@ -445,7 +445,7 @@ namespace SolvoRix
 
         public void Dispose()
         {
-            Frm1 = null;
+            NotifyForm = null;
             if (TodayEventList != null)
                 TodayEventList.Clear();
             TodayEventList = null;
@@ -1045,7 +1045,7 @@ namespace SolvoRix
 
                 }
 
-                int PlayResult = Mp3Events.PlayMp3(ToBePlayFile, Channel, Volume, Mp3File, Frm1);
+                int PlayResult = Mp3Events.PlayMp3(ToBePlayFile, Channel, Volume, Mp3File, NotifyForm);
                 // A result of 1 counts as a failed start, so the track is force-stopped without
                 // being logged. After an early start the previous track still plays: it stays the
                 // current track, so the stop reaches the failed one.

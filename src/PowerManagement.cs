@@ -53,21 +53,21 @@ namespace SolvoRix
 
             try
             {
-                System.Diagnostics.ProcessStartInfo p = new System.Diagnostics.ProcessStartInfo();
-                p.FileName = FullFilePath;
-                p.Arguments = Command;
+                System.Diagnostics.ProcessStartInfo StartInfo = new System.Diagnostics.ProcessStartInfo();
+                StartInfo.FileName = FullFilePath;
+                StartInfo.Arguments = Command;
                 
-                p.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
-                p.RedirectStandardOutput = false;
-                p.UseShellExecute = true;
-                System.Diagnostics.Process x = new System.Diagnostics.Process();
-                x.StartInfo = p;
-                x.Start();
-                x.WaitForExit();
-                x.Close();
-                x.Dispose();
-                p = null;
-                x = null;
+                StartInfo.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
+                StartInfo.RedirectStandardOutput = false;
+                StartInfo.UseShellExecute = true;
+                System.Diagnostics.Process PowerCfg = new System.Diagnostics.Process();
+                PowerCfg.StartInfo = StartInfo;
+                PowerCfg.Start();
+                PowerCfg.WaitForExit();
+                PowerCfg.Close();
+                PowerCfg.Dispose();
+                StartInfo = null;
+                PowerCfg = null;
             }
             catch { }
         }

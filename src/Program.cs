@@ -428,14 +428,14 @@ namespace SolvoRix
         private static void PrintEventLog(string LogFor, StringBuilder SbLogContent)
         {
             // Only channels A and B are reported, matching the two EventLst files.
-            char[] Arr = { 'A', 'B' };
-            for (int j = 0; j < Arr.Length; j++)
+            char[] Channels = { 'A', 'B' };
+            for (int j = 0; j < Channels.Length; j++)
             {
                 if (LogFor == "All")
                 {
-                    if (File.Exists(Global.LogPath + "Channel_" + Arr[j].ToString() + ".log"))
+                    if (File.Exists(Global.LogPath + "Channel_" + Channels[j].ToString() + ".log"))
                     {
-                        string LogContents = File.ReadAllText(Global.LogPath + "Channel_" + Arr[j].ToString() + ".log");
+                        string LogContents = File.ReadAllText(Global.LogPath + "Channel_" + Channels[j].ToString() + ".log");
                         if (LogContents != "")
                         {
                             LogContents = LogContents.TrimEnd(Environment.NewLine.ToCharArray());
@@ -445,9 +445,9 @@ namespace SolvoRix
                 }
                 else
                 {
-                    if (File.Exists(Global.LogPath + "Channel_" + Arr[j].ToString() + ".log"))
+                    if (File.Exists(Global.LogPath + "Channel_" + Channels[j].ToString() + ".log"))
                     {
-                        string[] SplitLine = File.ReadAllLines(Global.LogPath + "Channel_" + Arr[j].ToString() + ".log");
+                        string[] SplitLine = File.ReadAllLines(Global.LogPath + "Channel_" + Channels[j].ToString() + ".log");
 
                         for (int i = 0; i < SplitLine.Length; i++)
                         {
