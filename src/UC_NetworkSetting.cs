@@ -90,9 +90,9 @@ namespace SolvoRix
 			{
 				control.ForeColor = Global.Theme;
 			}
-			foreach (Control control2 in this.GB_InternetSetting.Controls)
+			foreach (Control control in this.GB_InternetSetting.Controls)
 			{
-				control2.ForeColor = Global.Theme;
+				control.ForeColor = Global.Theme;
 			}
 			this.BTN_Login.BackColor = Global.Theme;
 			this.BTN_Save.BackColor = Global.Theme;
@@ -170,12 +170,12 @@ namespace SolvoRix
 
 		private void DisplayPanels()
 		{
-			string text = "DHCP";
+			string NetworkType = "DHCP";
 			if (this.CMB_NetworkType.SelectedItem != null)
 			{
-				text = this.CMB_NetworkType.SelectedItem.ToString();
+				NetworkType = this.CMB_NetworkType.SelectedItem.ToString();
 			}
-			this.PNL_StaticIP.Visible = ((text == "DHCP") ? false : true);
+			this.PNL_StaticIP.Visible = NetworkType != "DHCP";
 			this.PNL_Proxy.Visible = this.CB_Proxy.Checked;
 			this.setPanelHeightWidth(this.PNL_StaticIP.Visible, this.PNL_Proxy.Visible);
 		}
@@ -210,28 +210,28 @@ namespace SolvoRix
 		private void BTN_Save_Click(object sender, EventArgs e)
 		{
 			Global.WriteLine("TabButton|NetworkSave");
-			string text = this.CheckNetworkSettings();
-			if (text != "")
+			string ErrorMessage = this.CheckNetworkSettings();
+			if (ErrorMessage != "")
 			{
-				Global.Alert(text);
+				Global.Alert(ErrorMessage);
 				return;
 			}
 			base.Cursor = Cursors.WaitCursor;
 			this.SetFieldsOnSave();
-			StringBuilder stringBuilder = new StringBuilder();
-			string paramValue = "DHCP";
+			StringBuilder ChangeLog = new StringBuilder();
+			string NetworkType = "DHCP";
 			if (this.CMB_NetworkType.SelectedIndex == 1)
 			{
-				paramValue = "STATICIP";
+				NetworkType = "STATICIP";
 			}
-			this.SaveParamValue("NetworkType", paramValue, stringBuilder);
-			this.SaveParamValue("ProxyIP", this.TB_ProxyIP.Text, stringBuilder);
-			this.SaveParamValue("ProxyPort", this.TB_ProxyPort.Text, stringBuilder);
-			this.SaveParamValue("ProxyUserName", this.TB_ProxyUserName.Text, stringBuilder);
-			this.SaveParamValue("ProxyPassword", this.TB_ProxyPassword.Text, stringBuilder);
-			this.SaveParamValue("PlayerStaticIP", this.TB_PlayerStaticIP.Text, stringBuilder);
-			this.SaveParamValue("PlayerSubNetMask", this.TB_PlayerSubNetMask.Text, stringBuilder);
-			this.SaveParamValue("Gateway", this.TB_Gateway.Text, stringBuilder);
+			this.SaveParamValue("NetworkType", NetworkType, ChangeLog);
+			this.SaveParamValue("ProxyIP", this.TB_ProxyIP.Text, ChangeLog);
+			this.SaveParamValue("ProxyPort", this.TB_ProxyPort.Text, ChangeLog);
+			this.SaveParamValue("ProxyUserName", this.TB_ProxyUserName.Text, ChangeLog);
+			this.SaveParamValue("ProxyPassword", this.TB_ProxyPassword.Text, ChangeLog);
+			this.SaveParamValue("PlayerStaticIP", this.TB_PlayerStaticIP.Text, ChangeLog);
+			this.SaveParamValue("PlayerSubNetMask", this.TB_PlayerSubNetMask.Text, ChangeLog);
+			this.SaveParamValue("Gateway", this.TB_Gateway.Text, ChangeLog);
 			if (this.CMB_NetworkType.SelectedIndex == 1 && this.TB_DNSIP.Text == "")
 			{
 				this.TB_DNSIP.Text = Global.SysParam["DefaultPrimaryDNSIP"];
@@ -240,7 +240,7 @@ namespace SolvoRix
 			{
 				this.TB_DNSIP.Text = Global.SysParam["DefaultPrimaryDNSIP"];
 			}
-			this.SaveParamValue("DNSIP", this.TB_DNSIP.Text, stringBuilder);
+			this.SaveParamValue("DNSIP", this.TB_DNSIP.Text, ChangeLog);
 			if (this.CMB_NetworkType.SelectedIndex == 1 && this.TB_SecondaryDNSIP.Text == "")
 			{
 				this.TB_SecondaryDNSIP.Text = Global.SysParam["DefaultSecondaryDNSIP"];
@@ -249,14 +249,14 @@ namespace SolvoRix
 			{
 				this.TB_SecondaryDNSIP.Text = Global.SysParam["DefaultSecondaryDNSIP"];
 			}
-			this.SaveParamValue("SecondaryDNSIP", this.TB_SecondaryDNSIP.Text, stringBuilder);
+			this.SaveParamValue("SecondaryDNSIP", this.TB_SecondaryDNSIP.Text, ChangeLog);
 			if (SystemParam.IsParamExist())
 			{
 				SystemParam.SaveParamFile();
 			}
-			if (stringBuilder.Length > 0)
+			if (ChangeLog.Length > 0)
 			{
-				SystemLogs.WriteSyncParamLogs(stringBuilder.ToString());
+				SystemLogs.WriteSyncParamLogs(ChangeLog.ToString());
 				if (this.CMB_NetworkType.SelectedIndex == 1)
 				{
 					NetworkSettings.ConfigureStatic();
@@ -266,7 +266,7 @@ namespace SolvoRix
 					NetworkSettings.ConfigureDHCP();
 				}
 			}
-			stringBuilder = null;
+			ChangeLog = null;
 			base.Cursor = Cursors.Default;
 			Global.Alert("Internet connection configuration has been saved successfully.");
 		}
@@ -340,58 +340,58 @@ namespace SolvoRix
 
 		private bool ValidateIPAddress(TextBox TB_IPAddress)
 		{
-			bool flag = true;
-			string text = TB_IPAddress.Text.Trim();
-			if (text.IndexOf("+") > -1 || text.IndexOf("-") > -1)
+			bool IsValid = true;
+			string IPAddress = TB_IPAddress.Text.Trim();
+			if (IPAddress.IndexOf("+") > -1 || IPAddress.IndexOf("-") > -1)
 			{
-				flag = false;
+				IsValid = false;
 			}
-			string[] array = text.Split(new char[] { '.' });
-			if (array.Length != 4)
+			string[] Octets = IPAddress.Split(new char[] { '.' });
+			if (Octets.Length != 4)
 			{
-				flag = false;
+				IsValid = false;
 			}
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < Octets.Length; i++)
 			{
-				if (array[i] == "")
+				if (Octets[i] == "")
 				{
-					flag = false;
+					IsValid = false;
 				}
-				int num = -1;
-				if (!int.TryParse(array[i], out num))
+				int Octet = -1;
+				if (!int.TryParse(Octets[i], out Octet))
 				{
-					flag = false;
+					IsValid = false;
 				}
-				if (num < 0 || num > 255)
+				if (Octet < 0 || Octet > 255)
 				{
-					flag = false;
+					IsValid = false;
 				}
 			}
-			if (!flag)
+			if (!IsValid)
 			{
 				TB_IPAddress.Focus();
 			}
-			return flag;
+			return IsValid;
 		}
 
 		private bool ValidatePort(string Port)
 		{
-			bool flag = true;
+			bool IsValid = true;
 			if (Port.IndexOf("+") > -1 || Port.IndexOf("-") > -1)
 			{
-				flag = false;
+				IsValid = false;
 			}
-			int num = 0;
-			int.TryParse(Port, out num);
-			if (num <= 0 || num > 9999)
+			int PortNumber = 0;
+			int.TryParse(Port, out PortNumber);
+			if (PortNumber <= 0 || PortNumber > 9999)
 			{
-				flag = false;
+				IsValid = false;
 			}
-			if (!flag)
+			if (!IsValid)
 			{
 				TB_ProxyPort.Focus();
 			}
-			return flag;
+			return IsValid;
 		}
 
 		private void BTN_Login_Click(object sender, EventArgs e)
@@ -425,12 +425,12 @@ namespace SolvoRix
 			}
 			else
 			{
-				string text = "";
+				string AdminPassword = "";
 				if (Global.SysParam["AdminPassword"] != null)
 				{
-					text = this.Decrypt(Global.SysParam["AdminPassword"]);
+					AdminPassword = this.Decrypt(Global.SysParam["AdminPassword"]);
 				}
-				if (text == this.TB_Password.Text.Trim())
+				if (AdminPassword == this.TB_Password.Text.Trim())
 				{
 					this.GB_Login.Visible = false;
 					this.GB_InternetSetting.Visible = true;
