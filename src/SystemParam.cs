@@ -711,16 +711,15 @@ namespace SolvoRix
                 DownloadTimeLimit = DownloadTimeLimit.Substring(0, DownloadTimeLimit.LastIndexOf(" "));
                 int nDownloadTimeLimit = int.Parse(DownloadTimeLimit);     // In Min
 
-                int nIntervalHour = 24;
                 // A missing AdvSyncInterval means 24 hours, as in the other methods.
                 decimal Interval = 24;
                 if (Global.SysParam["AdvSyncInterval"] != null) Interval = decimal.Parse(Global.SysParam["AdvSyncInterval"]);  // In Hour
-                nIntervalHour = (int)(Interval * 60);                                  // In Min
+                int nIntervalMin = (int)(Interval * 60);                                  // In Min
 
 
                 // The window is shortened by one minute when it equals the interval, the same rule
                 // as in ValidateAdvTime.
-                if (nDownloadTimeLimit == nIntervalHour) nDownloadTimeLimit -= 1; // Subtract 1 Min
+                if (nDownloadTimeLimit == nIntervalMin) nDownloadTimeLimit -= 1; // Subtract 1 Min
                 Global.AdvAutoConnectionEndTime = Global.GetDateTimeInDate().AddMinutes(nDownloadTimeLimit);
                 Global.WriteLine("AdvConnectionTime|AdvEndTime Updated: " + Global.AdvAutoConnectionEndTime.ToString("MM-dd-yyyy:HH:mm:ss"));
             }
@@ -788,16 +787,15 @@ namespace SolvoRix
             DownloadTimeLimit = DownloadTimeLimit.Substring(0, DownloadTimeLimit.LastIndexOf(" "));
             int nDownloadTimeLimit = int.Parse(DownloadTimeLimit);     // In Min
 
-            int nIntervalHour = 24;
+            int nIntervalMin = 24;
             if (Global.SysParam["ConnectionInterval"] != null)
             {
                 decimal Interval = decimal.Parse(Global.SysParam["ConnectionInterval"]);  // In Hour
-                nIntervalHour = (int)(Interval * 60);     // In Min
+                nIntervalMin = (int)(Interval * 60);     // In Min
             }
 
-            // The window is shortened by one minute when it equals the interval. The interval
-            // defaults to 24 hours, which is 1440 minutes.
-            if (nDownloadTimeLimit == nIntervalHour) nDownloadTimeLimit -= 1; // Subtract 1 Min
+            // The window is shortened by one minute when it equals the interval.
+            if (nDownloadTimeLimit == nIntervalMin) nDownloadTimeLimit -= 1; // Subtract 1 Min
             DateTime current_time = Global.GetDateTimeInDate();
             Global.ConnectionEndTime = current_time.AddMinutes(nDownloadTimeLimit);
             Global.WriteLine("StdConnectionTime|ConnectionEndTime Updated: " + Global.ConnectionEndTime.ToString("MM-dd-yyyy:HH:mm:ss") + " )");
