@@ -712,15 +712,11 @@ namespace SolvoRix
                     SetLastPlayedSongIndex(M3uFileName, SongIndex);
                     SavePlaylistLastPointer(M3uFileName, SongIndex.ToString());
 
-                    // After 10 failed tracks in a row the loop gives up until the next call, so the
-                    // k == 10 reset below never takes effect.
+                    // After 10 failed tracks in a row the loop gives up until the next call.
                     if (k >= 10)
                     {
                         break;
                     }
-
-                    if (k == 10)
-                        k = 0;
                 }
             }
 

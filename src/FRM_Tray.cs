@@ -31,7 +31,6 @@ namespace SolvoRix
 
         private void FRM_Tray_Load(object sender, EventArgs e)
         {
-            if (this.components == null) this.components = new System.ComponentModel.Container(); // InitializeComponent's container holds the tray icon and its menu: keep it
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(FRM_Tray));
             this.Notify_App.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
 
