@@ -60,7 +60,7 @@ namespace SolvoRix.Tests
             {
                 Alerts.Clear();
                 Type messageBox = typeof(Form).Assembly.GetType("System.Windows.Forms.MessageBox+MessageBoxForm");
-                FieldInfo text = messageBox.GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+                FieldInfo textField = messageBox.GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
                 var closed = new HashSet<Form>();
                 using (var timer = new Timer { Interval = 50 })
                 {
@@ -69,7 +69,7 @@ namespace SolvoRix.Tests
                         foreach (Form open in Application.OpenForms.Cast<Form>().ToArray())
                             if (open.GetType() == messageBox && open.Visible && closed.Add(open))
                             {
-                                Alerts.Add((string)text.GetValue(open));
+                                Alerts.Add((string)textField.GetValue(open));
                                 open.Close();
                             }
                     };
@@ -249,8 +249,7 @@ namespace SolvoRix.Tests
                 tab.Fill("TB_Gateway", "192.0.2.1");
                 Assert.Single(tab.Click("BTN_Save"));
 
-                Dictionary<string, string> stamps;
-                var file = tab.ParamFile(out stamps);
+                var file = tab.ParamFile(out _);
                 Assert.Equal("127.0.0.53", file["DNSIP"]);
                 Assert.Equal("127.0.0.54", file["SecondaryDNSIP"]);
                 Assert.Equal("127.0.0.53", tab.Find<TextBox>("TB_DNSIP").Text);
@@ -281,8 +280,7 @@ namespace SolvoRix.Tests
                 tab.Find<CheckBox>("CB_Proxy").Checked = false;
                 Assert.Single(tab.Click("BTN_Save"));
 
-                Dictionary<string, string> stamps;
-                var file = tab.ParamFile(out stamps);
+                var file = tab.ParamFile(out _);
                 foreach (string name in new[] { "PlayerStaticIP", "PlayerSubNetMask", "Gateway", "SecondaryDNSIP", "ProxyIP", "ProxyUserName" })
                 {
                     Assert.Equal("", file[name]);

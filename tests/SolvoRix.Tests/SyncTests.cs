@@ -14,13 +14,13 @@ namespace SolvoRix.Tests
     /// <summary>A connection (DownloadManager.MakeConnection) against the player service stand-in, and the rules it rests on.</summary>
     public class SyncTests
     {
-        static readonly string S = PlayerData.Serial;
+        static readonly string Serial = PlayerData.Serial;
         static string Today { get { return PlayerData.Day(DateTime.Now); } }
 
         /// <summary>A param file whose lines carry the given time stamp (a newer stamp marks a changed value).</summary>
         static string Param(DateTime stamp, params string[] nameValues)
         {
-            return string.Concat(new[] { "PlayerSerialNumber=" + S }.Concat(nameValues)
+            return string.Concat(new[] { "PlayerSerialNumber=" + Serial }.Concat(nameValues)
                 .Select(l => PlayerData.Stamp(stamp) + "|" + l + "\n")) + "#End\n";
         }
 
@@ -59,7 +59,7 @@ namespace SolvoRix.Tests
         {
             folder.UseInProcess();
             Environment.SetEnvironmentVariable("SOLVORIX_WMI_LOG", Path.Combine(Path.GetTempPath(), "solvorix-tests-wmi.log"));
-            folder.WriteEncrypted("download/" + S + ".param", PlayerData.Param(nameValues));
+            folder.WriteEncrypted("download/" + Serial + ".param", PlayerData.Param(nameValues));
             Assert.True(Global.InitSystemVariables());
         }
 
@@ -69,7 +69,7 @@ namespace SolvoRix.Tests
             using (var folder = new PlayerFolder())
             using (var server = new PlayerServerHost())
             {
-                Local(folder, "download/" + S + ".param", Param(DateTime.Now.AddDays(-1),
+                Local(folder, "download/" + Serial + ".param", Param(DateTime.Now.AddDays(-1),
                     "ServerURL=" + server.Url, "LogFileType=full", "FailoverPlaylist=fail1.m3u"));
                 folder.WriteEncrypted("Playlists/fail1.m3u", "#EXTINF:10|0,Old <X> [US]\n901.mp3\n");
                 File.WriteAllBytes(folder.PathOf("Mp3s/901.mp3"), PlayerData.Mp3(1));
@@ -77,10 +77,10 @@ namespace SolvoRix.Tests
                 string evtA = "#" + Today + "\nWaitUntil -t \"00:00:01\"\nPlayFromList \"pop1.m3u\" -d -t \"23:59:59\"\n#end\n#End\n";
                 string evtB = "#" + Today + "\nPlayFromList \"pop2.m3u\" -d -t \"23:59:59\"\n#end\n#End\n";
                 string m3u = "#M3UTITLE: \"Pop\"\n#EXTINF:20|1,One <A> [US]\n101.mp3\n#End\n";
-                Serve(server, S + ".param", Param(DateTime.Now, "ServerURL=" + server.Url, "LogFileType=full", "FailoverPlaylist=fail2.m3u"));
-                Serve(server, S + "_A.evt", evtA);
-                Serve(server, S + "_B.evt", evtB);
-                Serve(server, S + ".dnld", string.Format("101.mp3 -v -d \"{0}\"\n201.mp3 -v -d \"{0}\"\npop1.m3u -d \"{0}\"\npop1.s3u -d \"{0}\"\n" +
+                Serve(server, Serial + ".param", Param(DateTime.Now, "ServerURL=" + server.Url, "LogFileType=full", "FailoverPlaylist=fail2.m3u"));
+                Serve(server, Serial + "_A.evt", evtA);
+                Serve(server, Serial + "_B.evt", evtB);
+                Serve(server, Serial + ".dnld", string.Format("101.mp3 -v -d \"{0}\"\n201.mp3 -v -d \"{0}\"\npop1.m3u -d \"{0}\"\npop1.s3u -d \"{0}\"\n" +
                     "pop2.m3u -d \"{0}\"\n101.jpg -v -d \"{0}\"\nMsg_hi.mp3\n#End\n", Today));
                 Serve(server, "master/pop1.m3u", m3u);
                 Serve(server, "master/pop1.s3u", "<PLpop1><S101><Ending>1</Ending><AlbumArt>101.jpg</AlbumArt></S101></PLpop1>\n#End\n");
@@ -96,10 +96,10 @@ namespace SolvoRix.Tests
                     Assert.Contains("CurrentDownloadThreadname = Startup", player.Output);
 
                     // Settings, event lists and download list installed; channels told to restart.
-                    Assert.Contains("FailoverPlaylist=fail2.m3u", folder.ReadEncrypted("download/" + S + ".param"));
-                    Assert.Equal(evtA, folder.ReadEncrypted("download/" + S + "_A.evt"));
-                    Assert.Equal(evtB, folder.ReadEncrypted("download/" + S + "_B.evt"));
-                    Assert.Contains("Msg_hi.mp3", folder.ReadEncrypted("download/" + S + ".dnld"));
+                    Assert.Contains("FailoverPlaylist=fail2.m3u", folder.ReadEncrypted("download/" + Serial + ".param"));
+                    Assert.Equal(evtA, folder.ReadEncrypted("download/" + Serial + "_A.evt"));
+                    Assert.Equal(evtB, folder.ReadEncrypted("download/" + Serial + "_B.evt"));
+                    Assert.Contains("Msg_hi.mp3", folder.ReadEncrypted("download/" + Serial + ".dnld"));
                     Assert.Contains("New EventListB - Restart Channel B", player.Output);
 
                     // Media of the list; the old failover playlist and its song removed.
@@ -115,8 +115,8 @@ namespace SolvoRix.Tests
                     Assert.Contains("kernel32|SetLocalTime", File.ReadAllText(folder.PathOf("stubs.log")));
 
                     // Log reports reached the server (header, logs, footer) and the local logs were cleared.
-                    string reports = Reports(server, S);
-                    foreach (string text in new[] { "#PlayerSerialNumber=" + S, "SUCCESS:SolvoRix Started", "SUCCESS:" + S + "_A.evt File Installation",
+                    string reports = Reports(server, Serial);
+                    foreach (string text in new[] { "#PlayerSerialNumber=" + Serial, "SUCCESS:SolvoRix Started", "SUCCESS:" + Serial + "_A.evt File Installation",
                         "Synchronous system time", "SUCCESS:Downloaded 101.mp3", "Player log file successfully prepared" })
                         Assert.Contains(text, reports);
                     Assert.Contains("MakeConnection|Downloading Sysparam file", Reports(server, "appoutput"));
@@ -138,29 +138,29 @@ namespace SolvoRix.Tests
             {
                 string localA = "#" + Today + "\nPlayFromList \"a.m3u\" -d -t \"23:59:59\"\n#end\n#End\n";
                 string localList = "Msg_1.mp3\n#End\n";
-                Local(folder, "download/" + S + ".param", PlayerData.Param("ServerURL=" + server.Url));
-                Local(folder, "download/" + S + "_A.evt", localA);
-                Local(folder, "download/" + S + ".dnld", localList);
-                Serve(server, S + ".param", PlayerData.Param("ServerURL=" + server.Url));
-                Serve(server, S + "_A.evt", "#" + Today + "\nPlayFromList \"b.m3u\" -d -t \"23:59:59\"\n#end\n");
-                Serve(server, S + ".dnld", "Msg_2.mp3\n#End\n");
-                File.SetLastWriteTime(server.PathOf(S + ".dnld"), DateTime.Now.AddDays(-2));
+                Local(folder, "download/" + Serial + ".param", PlayerData.Param("ServerURL=" + server.Url));
+                Local(folder, "download/" + Serial + "_A.evt", localA);
+                Local(folder, "download/" + Serial + ".dnld", localList);
+                Serve(server, Serial + ".param", PlayerData.Param("ServerURL=" + server.Url));
+                Serve(server, Serial + "_A.evt", "#" + Today + "\nPlayFromList \"b.m3u\" -d -t \"23:59:59\"\n#end\n");
+                Serve(server, Serial + ".dnld", "Msg_2.mp3\n#End\n");
+                File.SetLastWriteTime(server.PathOf(Serial + ".dnld"), DateTime.Now.AddDays(-2));
 
                 using (var player = RunningProgram.Player(folder))
                 {
                     Assert.True(player.WaitFor("MakeConnection|Stop", 60), player.Output);
-                    string reports = Reports(server, S);
+                    string reports = Reports(server, Serial);
 
-                    Assert.Equal(localA, folder.ReadEncrypted("download/" + S + "_A.evt"));
-                    Assert.Contains("ERROR:" + S + "_A.evt File Integrity", reports);
+                    Assert.Equal(localA, folder.ReadEncrypted("download/" + Serial + "_A.evt"));
+                    Assert.Contains("ERROR:" + Serial + "_A.evt File Integrity", reports);
 
-                    Assert.Contains("EventListB Error: ERROR: " + server.Url + S + "_B.evt Not present on server", player.Output);
-                    Assert.Contains("ERROR:" + S + "_B.evt File not present", reports);
-                    Assert.False(File.Exists(folder.PathOf("download/" + S + "_B.evt")));
+                    Assert.Contains("EventListB Error: ERROR: " + server.Url + Serial + "_B.evt Not present on server", player.Output);
+                    Assert.Contains("ERROR:" + Serial + "_B.evt File not present", reports);
+                    Assert.False(File.Exists(folder.PathOf("download/" + Serial + "_B.evt")));
 
                     Assert.Contains("Downloadlist not newer", player.Output);
-                    Assert.Contains("SUCCESS:" + S + ".dnld File not newer", reports);
-                    Assert.Equal(localList, folder.ReadEncrypted("download/" + S + ".dnld"));
+                    Assert.Contains("SUCCESS:" + Serial + ".dnld File not newer", reports);
+                    Assert.Equal(localList, folder.ReadEncrypted("download/" + Serial + ".dnld"));
                 }
             }
         }
@@ -171,7 +171,7 @@ namespace SolvoRix.Tests
             using (var folder = new PlayerFolder())
             using (var server = new PlayerServerHost())
             {
-                folder.WriteEncrypted("download/" + S + ".param", PlayerData.Param("ServerURL=" + server.Url));
+                folder.WriteEncrypted("download/" + Serial + ".param", PlayerData.Param("ServerURL=" + server.Url));
                 const string Refused = "MakeConnection|Player Log upload Error: Invalid security key";
                 using (var player = RunningProgram.Player(folder))
                 {
@@ -195,7 +195,7 @@ namespace SolvoRix.Tests
             probe.Stop();
             using (var folder = new PlayerFolder())
             {
-                folder.WriteEncrypted("download/" + S + ".param", PlayerData.Param("ServerURL=http://127.0.0.1:" + port + "/"));
+                folder.WriteEncrypted("download/" + Serial + ".param", PlayerData.Param("ServerURL=http://127.0.0.1:" + port + "/"));
                 using (var player = RunningProgram.Player(folder))
                 {
                     Assert.True(player.WaitFor("MakeConnection|No Network, Retry after 5 minutes", 60), player.Output);
@@ -217,9 +217,9 @@ namespace SolvoRix.Tests
                 // A one-minute window two hours from now.
                 string[] param = { "ServerURL=" + server.Url, "ApplyAdvUpdateControl=1", "RestrictAllTraffic=" + restrictAll,
                     "AdvSyncTime=" + DateTime.Now.AddHours(2).ToString("HH:mm"), "AdvSyncInterval=24", "AdvMaxDownloadTime=1 minutes" };
-                folder.WriteEncrypted("download/" + S + ".param", PlayerData.Param(param));
-                Serve(server, S + ".param", PlayerData.Param(param));
-                Serve(server, S + "_A.evt", "#" + Today + "\n#end\n#End\n");
+                folder.WriteEncrypted("download/" + Serial + ".param", PlayerData.Param(param));
+                Serve(server, Serial + ".param", PlayerData.Param(param));
+                Serve(server, Serial + "_A.evt", "#" + Today + "\n#end\n#End\n");
                 using (var player = RunningProgram.Player(folder))
                 {
                     if (restrictAll == "1")
@@ -231,7 +231,7 @@ namespace SolvoRix.Tests
                     else
                     {
                         Assert.True(player.WaitFor("MakeConnection|Stop", 60), player.Output);
-                        Assert.Contains("GET /" + S + ".param 200", server.Requests);
+                        Assert.Contains("GET /" + Serial + ".param 200", server.Requests);
                         Assert.DoesNotContain("_A.evt", server.Requests);
                         Assert.Contains("Not download EVT, DNLD and Media in Startup thread", player.Output);
                     }
@@ -266,7 +266,7 @@ namespace SolvoRix.Tests
                 InProcess(folder, "PlayerSongFileLimit=0");
                 for (int i = 1; i <= 7; i++) File.WriteAllBytes(folder.PathOf("Mp3s/old" + i + ".mp3"), PlayerData.Mp3(1));
                 File.WriteAllBytes(folder.PathOf("Mp3s/keep.mp3"), PlayerData.Mp3(1));
-                folder.WriteEncrypted("download/" + S + ".dnld", "keep.mp3 -v -d \"" + PlayerData.Day(DateTime.Now.AddDays(-1)) +
+                folder.WriteEncrypted("download/" + Serial + ".dnld", "keep.mp3 -v -d \"" + PlayerData.Day(DateTime.Now.AddDays(-1)) +
                     "\"\nnew.mp3 -v -d \"" + Today + "\"\n#End\n");
                 Global.MakeConnectionLogString = new StringBuilder();
 
@@ -288,7 +288,7 @@ namespace SolvoRix.Tests
                 InProcess(folder, "ServerURL=" + server.Url, "StreamingSize=1");
                 Assert.Equal(87, Global.BufferLimitInSeconds);
                 // First a list whose lines carry no licence flag: nothing of it counts or can be buffered.
-                folder.WriteEncrypted("download/" + S + "_A.evt", "#" + Today + "\nPlayFromList \"bare.m3u\" -d -t \"" + PlayerData.Clock(DateTime.Now.AddMinutes(2)) +
+                folder.WriteEncrypted("download/" + Serial + "_A.evt", "#" + Today + "\nPlayFromList \"bare.m3u\" -d -t \"" + PlayerData.Clock(DateTime.Now.AddMinutes(2)) +
                     "\"\nPlayFromList \"big.m3u\" -d -t \"23:59:59\"\n#end\n");
                 folder.WriteEncrypted("Playlists/bare.m3u", "#EXTINF:30,Bare <A> [US]\n401.mp3\n");
                 var m3u = new StringBuilder();
@@ -373,13 +373,13 @@ namespace SolvoRix.Tests
             Global.SysParam = new NameValueCollection { { "UpdateTime", updateTime }, { "ConnectionInterval", intervalHours } };
             DateTime now = DateTime.Now, started = now.Date.AddHours(now.Hour).AddMinutes(now.Minute), daily = At(now, updateTime);
             if (daily < now) daily = daily.AddDays(1);
-            DateTime interval = started.AddHours(int.Parse(intervalHours));
+            DateTime nextInterval = started.AddHours(int.Parse(intervalHours));
             Global.IntervalConnectionStartTime = started;
 
             SystemParam.SetStdConnctionStartTime();
 
             Assert.Equal(daily, Global.AutoConnectionStartTime);
-            Assert.Equal(interval < daily ? interval : daily, Global.IntervalConnectionStartTime);
+            Assert.Equal(nextInterval < daily ? nextInterval : daily, Global.IntervalConnectionStartTime);
         }
         [Fact]
         public void RunNeedingNoPlaylistsAfterOneThatDownloadedSomeRestartsBufferingForANewEventListA()
@@ -388,9 +388,9 @@ namespace SolvoRix.Tests
             using (var server = new PlayerServerHost())
             {
                 InProcess(folder, "ServerURL=" + server.Url);
-                folder.WriteEncrypted("download/" + S + "_A.evt", "#" + Today + "\n#end\n#End\n");
+                folder.WriteEncrypted("download/" + Serial + "_A.evt", "#" + Today + "\n#end\n#End\n");
                 Serve(server, "master/p1.m3u", "#EXTINF:20|1,One <A> [US]\n101.mp3\n#End\n");
-                folder.WriteEncrypted("download/" + S + ".dnld", "p1.m3u -d \"" + Today + "\"\n#End\n");
+                folder.WriteEncrypted("download/" + Serial + ".dnld", "p1.m3u -d \"" + Today + "\"\n#End\n");
                 Global.MakeConnectionLogString = new StringBuilder();
                 Global.KillBufferThread = false;
                 try
@@ -401,7 +401,7 @@ namespace SolvoRix.Tests
                     Assert.True(first == null || first.Join(30000));
 
                     // The next connection brings a new event list A and a download list without playlists.
-                    folder.WriteEncrypted("download/" + S + ".dnld", "#End\n");
+                    folder.WriteEncrypted("download/" + Serial + ".dnld", "#End\n");
                     Global.ChannelAEventListUpdated = true;
                     DownloadMedia.DownloadFiles(true);
 

@@ -11,7 +11,7 @@ namespace SolvoRix.Tests
     /// </summary>
     public class TrayTests
     {
-        private static string X(string tool, string arguments)
+        private static string RunTool(string tool, string arguments)
         {
             var info = new ProcessStartInfo(tool, arguments) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
             using (var process = Process.Start(info))
@@ -22,7 +22,7 @@ namespace SolvoRix.Tests
             }
         }
 
-        private static bool IsShown(string windowName) { return X("xdotool", "search --onlyvisible --name \"^" + windowName + "$\"") != ""; }
+        private static bool IsShown(string windowName) { return RunTool("xdotool", "search --onlyvisible --name \"^" + windowName + "$\"") != ""; }
 
         private static bool WaitUntil(Func<bool> condition, int seconds = 15)
         {
@@ -46,9 +46,9 @@ namespace SolvoRix.Tests
         // The icon sits at the right end of trayer's panel; its menu opens to the left of the click.
         private static void TrayMenu(int itemY)
         {
-            X("xdotool", "mousemove 1010 12 click 3");
+            RunTool("xdotool", "mousemove 1010 12 click 3");
             Thread.Sleep(1000);
-            X("xdotool", "mousemove 900 " + itemY + " click 1");
+            RunTool("xdotool", "mousemove 900 " + itemY + " click 1");
         }
 
         [Fact]

@@ -26,17 +26,17 @@ namespace SolvoRix.Tests
             var info = new ProcessStartInfo("dotnet", "build \"" + Path.Combine(PlayerFolder.RepoRoot, "src", "SolvoRix.csproj") + "\" --no-restore -nologo -v q -nodeReuse:false"
                 + " -p:Version=" + version + " -o \"" + output + "\" -p:IntermediateOutputPath=\"" + Path.Combine(Root, "obj" + version) + "/\"")
             { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
-            var text = new System.Text.StringBuilder();
+            var buildOutput = new System.Text.StringBuilder();
             using (var build = new Process { StartInfo = info })
             {
-                build.OutputDataReceived += (s, e) => { lock (text) text.AppendLine(e.Data); };
-                build.ErrorDataReceived += (s, e) => { lock (text) text.AppendLine(e.Data); };
+                build.OutputDataReceived += (s, e) => { lock (buildOutput) buildOutput.AppendLine(e.Data); };
+                build.ErrorDataReceived += (s, e) => { lock (buildOutput) buildOutput.AppendLine(e.Data); };
                 build.Start();
                 build.BeginOutputReadLine();
                 build.BeginErrorReadLine();
                 // With a timeout: a compiler server the build leaves running may hold its output open.
                 if (!build.WaitForExit(300000) || build.ExitCode != 0 || !File.Exists(exe))
-                    lock (text) throw new Exception("dotnet build of version " + version + " failed: " + text);
+                    lock (buildOutput) throw new Exception("dotnet build of version " + version + " failed: " + buildOutput);
             }
             return exe;
         }

@@ -91,7 +91,7 @@ namespace SolvoRix.Tests
         }
     }
 
-    /// <summary>Zones A and B playing their day's schedule (issue 3), through the started player.</summary>
+    /// <summary>Zones A and B playing their day's schedule, through the started player.</summary>
     public class ZoneTests
     {
         [Fact]
@@ -102,14 +102,14 @@ namespace SolvoRix.Tests
                 z.M3u("101", null, "1001.mp3|1|0,First <Ann> [US]", "1002.mp3|1|0,Second <Bob> [US]");
                 z.M3u("201", null, "2001.mp3|4|0,Bee <Cy> [US]");
                 z.Mp3("1001.mp3", 1); z.Mp3("1002.mp3", 1); z.Mp3("Msg_hi.mp3", 1);
-                byte[] b = z.Mp3("2001.mp3", 4);
+                byte[] zoneBTrack = z.Mp3("2001.mp3", 4);
                 z.Evt('A', "PlayMp3 \"Msg_hi.mp3\"", ZoneRun.List("101.m3u", 600));
                 z.Evt('B', "PlayCmd Volume:90", ZoneRun.List("201.m3u", 600));
                 z.Start();
 
                 // The zone B track is decrypted whole into temp\ while it plays.
                 Assert.True(z.WaitFor("Channel B|mciSendString: play SolvoRix_B_2001 notify (0)"), z.Player.Output);
-                Assert.Equal(b, File.ReadAllBytes(z.Folder.PathOf("temp/B_2001.mp3")));
+                Assert.Equal(zoneBTrack, File.ReadAllBytes(z.Folder.PathOf("temp/B_2001.mp3")));
 
                 Assert.True(z.WaitFor("Channel A|Played [101.m3u - 1002.mp3]"), z.Player.Output);
                 Assert.Equal(new[] { "Msg_hi", "1001", "1002" }, z.Plays('A').Take(3));
@@ -312,7 +312,7 @@ namespace SolvoRix.Tests
                 z.Start();
                 Assert.True(z.WaitFor("Channel A|mciSendString: play SolvoRix_A_1001"), z.Player.Output);
                 Func<int[]> volumes = () => z.Mci("setaudio SolvoRix_A_1001 volume to").Select(l => int.Parse(l.Split(' ')[4])).ToArray();
-                Func<Func<bool>, bool> until = done => { var w = Stopwatch.StartNew(); while (w.Elapsed.TotalSeconds < 20 && !done()) Thread.Sleep(50); return done(); };
+                Func<Func<bool>, bool> until = done => { var watch = Stopwatch.StartNew(); while (watch.Elapsed.TotalSeconds < 20 && !done()) Thread.Sleep(50); return done(); };
 
                 z.Evt('V', "WaitUntil -t \"" + ZoneRun.At(2) + "\"", "PlayFromList \"v.m3u\" -d -t \"" + ZoneRun.At(60) + "\"");
                 Assert.True(until(() => volumes().Contains(0)), string.Join(",", volumes()));
@@ -395,8 +395,8 @@ namespace SolvoRix.Tests
 
                     Click(home, "btn_next_A");
                     Assert.True(Pump(() => Text(home, "LBL_ASongName") == "- Second"));
-                    var ticks = Stopwatch.StartNew();
-                    Assert.True(Pump(() => ticks.Elapsed.TotalSeconds > 2));
+                    var watch = Stopwatch.StartNew();
+                    Assert.True(Pump(() => watch.Elapsed.TotalSeconds > 2));
                     Assert.Equal("00:00", Text(home, "LBL_ARemainingTime"));
                     Assert.Equal(new[] { "1001", "1002" }, z.Plays('A'));
                     Assert.NotEmpty(z.Mci("close SolvoRix_A_1001 = 0"));
