@@ -112,7 +112,7 @@ namespace SolvoRix
 			{
 				try
 				{
-					if (!base.Visible)
+					if (!this.Visible)
 					{
 						return;
 					}
@@ -216,7 +216,7 @@ namespace SolvoRix
 				Global.Alert(ErrorMessage);
 				return;
 			}
-			base.Cursor = Cursors.WaitCursor;
+			this.Cursor = Cursors.WaitCursor;
 			this.SetFieldsOnSave();
 			StringBuilder ChangeLog = new StringBuilder();
 			string NetworkType = "DHCP";
@@ -267,7 +267,7 @@ namespace SolvoRix
 				}
 			}
 			ChangeLog = null;
-			base.Cursor = Cursors.Default;
+			this.Cursor = Cursors.Default;
 			Global.Alert("Internet connection configuration has been saved successfully.");
 		}
 
@@ -516,7 +516,7 @@ namespace SolvoRix
 			this.PNL_StaticIP.SuspendLayout();
 			this.GB_Login.SuspendLayout();
 			this.panel1.SuspendLayout();
-			base.SuspendLayout();
+			this.SuspendLayout();
 			this.GB_InternetSetting.BackColor = System.Drawing.Color.Transparent;
 			this.GB_InternetSetting.Controls.Add(this.CB_Proxy);
 			this.GB_InternetSetting.Controls.Add(this.CMB_NetworkType);
@@ -544,7 +544,7 @@ namespace SolvoRix
 			this.CMB_NetworkType.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
 			this.CMB_NetworkType.Font = new System.Drawing.Font("Verdana", 8.25f, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
 			this.CMB_NetworkType.FormattingEnabled = true;
-			this.CMB_NetworkType.Items.AddRange(new object[2] { "DHCP", "Static IP" });
+			this.CMB_NetworkType.Items.AddRange(new object[] { "DHCP", "Static IP" });
 			this.CMB_NetworkType.Location = new System.Drawing.Point(207, 47);
 			this.CMB_NetworkType.Name = "CMB_NetworkType";
 			this.CMB_NetworkType.Size = new System.Drawing.Size(191, 21);
@@ -767,17 +767,17 @@ namespace SolvoRix
 			this.LBL_Pswd.Size = new System.Drawing.Size(69, 13);
 			this.LBL_Pswd.TabIndex = 2;
 			this.LBL_Pswd.Text = "Password";
-			base.AutoScaleDimensions = new System.Drawing.SizeF(7f, 13f);
-			base.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+			this.AutoScaleDimensions = new System.Drawing.SizeF(7f, 13f);
+			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
 			this.BackColor = System.Drawing.Color.Transparent;
-			base.Controls.Add(this.GB_Login);
-			base.Controls.Add(this.GB_InternetSetting);
-			base.Font = new System.Drawing.Font("Verdana", 8.25f, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
-			base.ForeColor = System.Drawing.Color.White;
-			base.Name = "UC_NetworkSetting";
-			base.Size = new System.Drawing.Size(685, 400);
-			base.Load += new System.EventHandler(UC_NetworkSetting_Load);
-			base.VisibleChanged += new System.EventHandler(UC_NetworkSetting_VisibleChanged);
+			this.Controls.Add(this.GB_Login);
+			this.Controls.Add(this.GB_InternetSetting);
+			this.Font = new System.Drawing.Font("Verdana", 8.25f, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
+			this.ForeColor = System.Drawing.Color.White;
+			this.Name = "UC_NetworkSetting";
+			this.Size = new System.Drawing.Size(685, 400);
+			this.Load += new System.EventHandler(UC_NetworkSetting_Load);
+			this.VisibleChanged += new System.EventHandler(UC_NetworkSetting_VisibleChanged);
 			this.GB_InternetSetting.ResumeLayout(false);
 			this.GB_InternetSetting.PerformLayout();
 			this.Pnl_Button.ResumeLayout(false);
@@ -788,7 +788,7 @@ namespace SolvoRix
 			this.GB_Login.ResumeLayout(false);
 			this.GB_Login.PerformLayout();
 			this.panel1.ResumeLayout(false);
-			base.ResumeLayout(false);
+			this.ResumeLayout(false);
 		}
 	}
 }
