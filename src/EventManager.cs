@@ -787,17 +787,15 @@ namespace SolvoRix
                 RemoveFromQueueIfBegining(Line);
             }
 
-            DateTime dtNow = Global.GetDateTimeInDate().AddMilliseconds(Duration);
+            DateTime SongEndTime = Global.GetDateTimeInDate().AddMilliseconds(Duration);
 
             if (split[0].ToLower() == "playfromlist")
             {
-                DateTime lastWaittime = dtNow;
-
                 string PrevWaittimeDate = Global.GetDate() + " " + split[4].Trim('\"');
                 DateTime PrevWaittime = Global.DateTimeParse(PrevWaittimeDate);
-                TimeSpan ts = PrevWaittime - lastWaittime;
+                TimeSpan ts = PrevWaittime - SongEndTime;
                 int totalRemainingSeconds = (int)Math.Round(ts.TotalSeconds);
-                bool isWaittimeOverflow = totalRemainingSeconds > 0 ? true : false;
+                bool isWaittimeOverflow = totalRemainingSeconds > 0;
                 if (isWaittimeOverflow == false)
                 {
                     int i = 0;

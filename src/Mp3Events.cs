@@ -16,7 +16,7 @@ namespace SolvoRix
             string Alias = "SolvoRix_" + Channel.ToString() + "_" + Global.GetSongID(Mp3File);
             int iReturn;
 
-            string strLeftRightOFF = " right off";
+            string strLeftRightOFF;
             // Channel A silences the right speaker so it plays on the left only; any other channel
             // silences the left and plays on the right.
             if (Channel == 'A') { strLeftRightOFF = "right off"; } else { strLeftRightOFF = "left off"; }
