@@ -94,7 +94,6 @@ namespace SolvoRix
 
          SetSysParam("DownloadType", "Download");  // Download/Streaming
          SetSysParam("AllottedDiskSpace", "25");
-         // The comment lists three states, but only 0 is set here.
          SetSysParam("ShowAlbumArt", "0");  // 0/1-Shouw/2-No Album Art
 
          SetSysParam("StartInStartup", "1");
